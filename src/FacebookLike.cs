@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class FacebookLike : MonoBehaviour {
+
+	static string page_id_number = "FACEBOOK_PAGE_ID";
+
+	static string facebookApp = "fb://page/"+page_id_number;
+	static string facebookAppIOS = "fb://profile/" + page_id_number;
+	static string facebookAddress = "https://facebook.com/" + page_id_number;
+
+
+	public void OpenFacebookPage()
+	{
+		// Opens the app link, then also the web address if at most one second of level time passed
+		// between the checks.
+		float time = Time.timeSinceLevelLoad;
+		Application.OpenURL(facebookApp);
+		if (Time.timeSinceLevelLoad - time <= 1f)
+			Application.OpenURL(facebookAddress);
+		
+	}
+
+
+
+
+}

@@ -1,0 +1,61 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(Scrollbar)), RequireComponent(typeof(CanvasGroup))]
+public class ShowHideScroll : MonoBehaviour
+{
+    [Range(.1f, 10f)]
+    public float fadeTimeInSeconds;
+
+    [Range(.1f, 10f)]
+    public float fadeDelayInSeconds;
+
+    private float lastUpdateTime;
+    private bool fadeTriggered;
+    private Scrollbar scrollBar;
+    private CanvasGroup fadeTarget;
+
+    private void Awake()
+    {
+        scrollBar = GetComponent<Scrollbar>();
+        fadeTarget = GetComponent<CanvasGroup>();
+    }
+    // Use this for initialization
+    void Start()
+    {
+        // Opacity is time since the last scroll or touch, and any touch resets it to 0.
+        this.lastUpdateTime = Time.time; // fade starts from now
+        fadeTriggered = false;
+
+        scrollBar.onValueChanged.AddListener(OnScrollUpdated);
+    }
+
+    /// <summary>
+    /// Removed on disable but added only in Start, so a re-enabled bar no longer tracks scrolling.
+    /// </summary>
+    private void OnDisable()
+    {
+        scrollBar.onValueChanged.RemoveListener(OnScrollUpdated);
+    }
+
+    public void OnScrollUpdated(float scrollValue)
+    {
+        this.lastUpdateTime = Time.time;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        float newOpacity;
+
+        if (Input.touchSupported && Input.touchCount != 0)
+        {
+            this.lastUpdateTime = Time.time;
+            newOpacity = 0;
+        }
+        else
+        {
+            newOpacity = Time.time - lastUpdateTime;
+        }
+    }
+}
