@@ -1,0 +1,125 @@
+// Stand-in for Unity's UI package (UnityEngine.UI and UnityEngine.EventSystems): plain components that hold
+// what the scripts set on them; nothing is drawn.
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+    }
+
+    public class Image : Graphic
+    {
+        public float fillAmount = 1f;
+    }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture;
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+    }
+
+    public class Selectable : Behaviour
+    {
+        public bool interactable = true;
+    }
+
+    public class Button : Selectable
+    {
+        public UnityEvent onClick = new UnityEvent();
+    }
+
+    public class Slider : Selectable
+    {
+        public float minValue, maxValue = 1f;
+        [SerializeField] float m_Value;
+        public float value { get => m_Value; set => m_Value = Mathf.Clamp(value, minValue, maxValue); }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        public class ScrollEvent : UnityEvent<float> { }
+        public ScrollEvent onValueChanged = new ScrollEvent();
+        [SerializeField] float m_Value;
+        /// <summary>Setting a new value raises onValueChanged, as a drag of the bar does.</summary>
+        public float value
+        {
+            get => m_Value;
+            set
+            {
+                float v = Mathf.Clamp01(value);
+                if (v == m_Value) return;
+                m_Value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true, blocksRaycasts = true;
+    }
+
+    public class Canvas : Behaviour { }
+
+    public class CanvasScaler : Behaviour
+    {
+        public float matchWidthOrHeight;
+    }
+
+    public class AspectRatioFitter : Behaviour
+    {
+        public float aspectRatio = 1f;
+    }
+
+    /// <summary>Lays its active children out in a row, spacing apart, each frame.</summary>
+    public class HorizontalLayoutGroup : MonoBehaviour
+    {
+        public float spacing;
+
+        void LateUpdate()
+        {
+            int i = 0;
+            foreach (Transform child in transform.Cast<Transform>().Where(c => c.gameObject.activeSelf))
+            {
+                Vector3 p = child.localPosition;
+                child.localPosition = new Vector3(i++ * spacing, p.y, p.z);
+            }
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : MonoBehaviour
+    {
+        public static EventSystem current { get; private set; }
+        public GameObject currentSelectedGameObject;
+        void OnEnable() => current = this;
+        void OnDisable() { if (current == this) current = null; }
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public RaycastResult pointerCurrentRaycast;
+        public Vector2 position, delta;
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+    }
+}
