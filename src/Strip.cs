@@ -74,8 +74,8 @@ public class Strip : MonoBehaviour
             }
         }
 
-        // Alpha starts at zero so Update can fade the overlay in; for a TRAP strip with no overlay
-        // yet this dereference is reached with a null reference.
+        // Alpha starts at zero so Update can fade the overlay in; a TRAP strip has no overlay.
+        if (SpawnedChargingStrip != null)
         SpawnedChargingStrip.GetComponent<Renderer>().material.color = new Color(1, 1, 1, 0);
 
         Charging = true;

@@ -247,10 +247,9 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) => Drawn.Add(new DrawCall { rect = position, text = text });
     }
 
-    /// <summary>A web request: a real HTTP GET, done when the request is made (proxies come from the usual settings).</summary>
+    /// <summary>A web request: a real HTTP GET, done when the request is made (through HttpClient.DefaultProxy, which the HTTP_PROXY setting fills).</summary>
     public class WWW : CustomYieldInstruction
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         public string url { get; }
         public string text { get; } = "";
         public string error { get; }
@@ -262,6 +261,7 @@ namespace UnityEngine
             this.url = url;
             try
             {
+                using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
                 using HttpResponseMessage response = client.GetAsync(url).GetAwaiter().GetResult();
                 text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                 if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
