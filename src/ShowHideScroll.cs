@@ -21,9 +21,9 @@ public class ShowHideScroll : MonoBehaviour
         fadeTarget = GetComponent<CanvasGroup>();
     }
     // Use this for initialization
-    void Start()
+    void OnEnable()
     {
-        // Opacity is time since the last scroll or touch, and any touch resets it to 0.
+        // Fully shown on a scroll or touch, faded out over fadeTimeInSeconds after fadeDelayInSeconds without one.
         this.lastUpdateTime = Time.time; // fade starts from now
         fadeTriggered = false;
 
@@ -31,7 +31,7 @@ public class ShowHideScroll : MonoBehaviour
     }
 
     /// <summary>
-    /// Removed on disable but added only in Start, so a re-enabled bar no longer tracks scrolling.
+    /// Removed on disable and added again on enable, so a re-enabled bar tracks scrolling again.
     /// </summary>
     private void OnDisable()
     {
@@ -51,11 +51,12 @@ public class ShowHideScroll : MonoBehaviour
         if (Input.touchSupported && Input.touchCount != 0)
         {
             this.lastUpdateTime = Time.time;
-            newOpacity = 0;
+            newOpacity = 1;
         }
         else
         {
-            newOpacity = Time.time - lastUpdateTime;
+            newOpacity = 1 - (Time.time - lastUpdateTime - fadeDelayInSeconds) / fadeTimeInSeconds;
         }
+        fadeTarget.alpha = Mathf.Clamp01(newOpacity);
     }
 }
