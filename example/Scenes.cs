@@ -470,5 +470,13 @@ public static class Scenes
         manager.Player = player.transform;
         manager.Camera = GameObject.Find("Main Camera");
         manager.CenterPillarColour = new Color(1f, 0.6f, 0.1f);
+        // The ring that the editor sets, as RecreatePillars places it: one unit out in slots w, d, s, a, 15 below the centre.
+        Vector3[] ring = { new Vector3(0f, -15f, 1f), new Vector3(1f, -15f, 0f), new Vector3(0f, -15f, -1f), new Vector3(-1f, -15f, 0f) };
+        for (int i = 0; i < 4; i++)
+        {
+            manager.Pillars[i] = Obj("Pillar" + i);
+            manager.Pillars[i].AddComponent<MeshRenderer>();
+            manager.Pillars[i].transform.position = ring[i];
+        }
     }
 }
