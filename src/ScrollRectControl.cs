@@ -483,11 +483,7 @@ public class ScrollRectControl : MonoBehaviour
         m_CubePlaceholders[gameManager.playerData.playerState.SkinSelected].transform.localScale = SELECTED_SCALE;
         m_Cubes[gameManager.playerData.playerState.SkinSelected].transform.rotation = mainMenuCube.transform.rotation;
         LeanTween.rotateAround(m_Cubes[gameManager.playerData.playerState.SkinSelected], Vector3.up, 360f, 18f).setLoopClamp().setDelay(0);
-        // Skin 0 is already at content x 0, so no scroll is started for it.
-        if (gameManager.playerData.playerState.SkinSelected != 0)
-        {
-            scrollToPosition(gameManager.playerData.playerState.SkinSelected);
-        }
+        scrollToPosition(gameManager.playerData.playerState.SkinSelected);
 
         HorizontalScrollbar.GetComponent<CanvasGroup>().alpha = 1f;
         fadeScrollbar();
