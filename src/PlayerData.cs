@@ -334,8 +334,8 @@ public class PlayerData : MonoBehaviour {
         DateTime tomorrowLastPlayed = lastPlayedDateTime.Date.AddDays(1).AddSeconds(-1);
         TimeSpan timeElapsedSinceStartOfDayForLastTimePlayed = tomorrowNow.Subtract(tomorrowLastPlayed);
         int daysSinceLastRoundPlayed = timeElapsedSinceStartOfDayForLastTimePlayed.Days;
-        // Exactly one calendar day later extends the streak and restarts the daily session count;
-        // two or more days break the streak.
+        // A later calendar day restarts the daily session count; exactly one day later extends the
+        // streak, two or more break it.
         if (daysSinceLastRoundPlayed == 1) {
             playerState.currentDailySessionCount = 1;
             playerState.consecutiveDaysOfPlay++;
@@ -345,6 +345,7 @@ public class PlayerData : MonoBehaviour {
                 playerState.maxConsecutiveDaysOfPlay = playerState.consecutiveDaysOfPlay;
             }
         } else if (daysSinceLastRoundPlayed >= 2) {
+            playerState.currentDailySessionCount = 1;
             playerState.consecutiveDaysOfPlay = 0;
         }
 
