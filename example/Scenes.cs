@@ -307,7 +307,7 @@ public static class Scenes
         foreach (GameObject t in new[] { txtName, txtDescription, txtUnlocked, txtCurrency }) t.SetActive(false);
         Animator notEnough = Panel("NotEnoughBits", ui, true);
 
-        GameObject shop = UI("ShopPanel", ui, false);
+        GameObject shop = Panel("ShopPanel", ui, false).gameObject;
         GameObject bittyCost = Text("BittyBankCost", shop.transform, "");
         GameObject doublerCost = Text("DoubleTheBitsCost", shop.transform, "");
         GameObject removeAdsCost = Text("RemoveAdsCost", shop.transform, "");
@@ -329,7 +329,7 @@ public static class Scenes
         modal.AddComponent<Animator>();
         modal.AddComponent<BringToFront>();
 
-        GameObject options = UI("OptionsPanel", ui, false);
+        GameObject options = Panel("OptionsPanel", ui, false).gameObject;
         GameObject[] muteToggle = { Button("MuteOn", options.transform), Button("MuteOff", options.transform) };
         GameObject[] guideToggle = { Button("GuidesHidden", options.transform), Button("GuidesShown", options.transform) };
 

@@ -226,10 +226,13 @@ public class InAppPurchase : MonoBehaviour
 
     public void ShowReceiptViewer(string receiptContent)
     {
+        receiptViewer.SetActive(true);
+        receiptViewer.GetComponentInChildren<Text>().text = receiptContent;
     }
 
     public void HideReceiptViewer()
     {
+        receiptViewer.SetActive(false);
     }
 
     public void RestorePurchases()

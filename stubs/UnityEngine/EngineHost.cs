@@ -26,6 +26,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static int building;
         static bool inEndOfFrame;
+        static bool inBackground;
         internal static int pendingScene = -1;
         internal static readonly List<AsyncOperation> sceneOperations = new List<AsyncOperation>();
         internal static readonly HashSet<string> keysDown = new HashSet<string>();
@@ -46,7 +47,7 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             sceneBuilders.Clear(); sceneOperations.Clear(); keysDown.Clear(); Output.Clear(); Exceptions.Clear();
             Rigidbody.all.Clear(); GUI.Drawn.Clear(); Social.Active = new SocialPlatforms.Local();
-            pendingScene = -1; building = 0;
+            pendingScene = -1; building = 0; inBackground = false;
             Time.Reset();
             Random.InitState(0);
             SceneManager.active = default;
@@ -86,9 +87,10 @@ namespace UnityEngine
 
         public static void PressKey(string key) => keysDown.Add(key);
 
-        /// <summary>Sends OnApplicationPause to the running scripts, as the phone does when the game goes to the background and back.</summary>
+        /// <summary>Sends OnApplicationPause to the running scripts, as the phone does when the game goes to the background and back; no frames run while it is in the background.</summary>
         public static void ApplicationPause(bool paused)
         {
+            inBackground = paused;
             foreach (MonoBehaviour mb in behaviours.ToList())
                 if (!mb.destroyed && mb.isActiveAndEnabled) Call(mb, "OnApplicationPause", paused);
         }
@@ -101,6 +103,7 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            if (inBackground) return;
             Time.Advance(1f / FrameRate);
             Physics.Step();
             StartPending();
