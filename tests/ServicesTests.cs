@@ -1,0 +1,104 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ServicesTests
+{
+    static float MasterVolume()
+    {
+        Game.Get<GameManager>().AudioGameObject.GetComponent<AudioManager>().m_MasterMixer.GetFloat("masterVolume", out float volume);
+        return volume;
+    }
+
+    static bool[] Toggles() => new[] { "MuteOn", "MuteOff", "GuidesHidden", "GuidesShown" }.Select(n => ConsoleHost.Find(n).activeSelf).ToArray();
+
+    [Fact]
+    public void OptionsTogglesShowTheSavedStateAndSurviveARestart()
+    {
+        string dataPath = Game.Start();
+        Game.Run("click Command OpenClosePanel OpenClosePopup OptionsPanel\nclick Command Options showHide true");
+        Assert.Equal(new[] { false, true, true, false }, Toggles());
+        Game.Run("click Command PlayerData toggleMute\nclick Command PlayerData toggleGuides\nclick Command Options showHide false");
+
+        Game.Start(dataPath);
+        Game.Run("click Command OpenClosePanel OpenClosePopup OptionsPanel\nclick Command Options showHide true");
+        Assert.Equal(new[] { true, false, false, true }, Toggles());
+        Assert.Equal(-80f, MasterVolume());
+    }
+
+    [Fact]
+    public void MusicFadesInAndAudioMutesWhileTimeStopsOrTheGameIsInTheBackground()
+    {
+        Game.Start();
+        AudioSource theme = ConsoleHost.Find("MainTheme").GetComponent<AudioSource>();
+        Game.Run("wait 1");
+        Assert.InRange(theme.volume, 0.15f, 0.25f);
+        Game.Run("wait 4.5");
+        Assert.Equal(1f, theme.volume);
+
+        float[] volumes(string commands)
+        {
+            return commands.Split('\n').Select(c => { Game.Run(c); return MasterVolume(); }).ToArray();
+        }
+        Time.timeScale = 0f;
+        float stopped = volumes("wait 0.1")[0];
+        Time.timeScale = 1f;
+        Assert.Equal(new[] { -80f, 0f, -80f, -80f, 0f }, new[] { stopped }.Concat(volumes("wait 0.1\npause on\nwait 1\npause off")));
+
+        Game.Get<PlayerData>().toggleMute();
+        Time.timeScale = 0f;
+        Game.Run("wait 0.1");
+        Time.timeScale = 1f;
+        Assert.Equal(new[] { -80f, -80f, -80f }, volumes("wait 0.1\npause on\npause off"));
+    }
+
+    [Fact]
+    public void UISoundsSoundEffectsAndMixerSnapshots()
+    {
+        Game.Start();
+        Game.Run("click Audio AudioManager OnHover\nclick Audio AudioManager OnTapBackground\nclick Audio AudioManager OnToggle\n"
+            + "click Audio PlaySoundEffect PlaySound2\nclick Audio MixLevels LowpassOn\nclick Audio MixLevels InGame");
+        Assert.Equal(new[] { "Sound: Hover", "Sound: ClickBackground", "Sound: Toggle", "Sound: Sound2", "Mixer snapshot: LowpassOn in 0.33 s", "Mixer snapshot: InGame in 0.9 s" },
+            EngineHost.Output.Where(l => l.StartsWith("Sound: ") || l.StartsWith("Mixer snapshot")));
+    }
+
+    [Fact]
+    public void SharingPrintsWhatItSendsAndAShareCountsOnceARound()
+    {
+        string dataPath = Game.Start();
+        Game.Run("click UtilityManager MobileShareNative ShareText\nclick UtilityManager MobileShareNative ShareURL\n"
+            + "click UtilityManager MobileShareNative OneStepSharing\nclick UtilityManager MobileShareNative ShareScreenshot");
+        string oneStep = Path.Combine(dataPath, "Ev8_OneStepScreenshot.png"), summary = Path.Combine(dataPath, "Ev8_Screenshot.png");
+        Assert.Equal(new[] { "Share: text \"Hello from zalbeNo Games!\"", "Share: URL http://zalbenogames.com/", "Share: image " + oneStep + " \"Can you beat this score? #Elev8\"",
+            oneStep, "Alert: Alert - No saved screenshot was found." }, EngineHost.Output.TakeLast(5));
+        Assert.True(File.Exists(oneStep));
+
+        Game.Run("click Command GameManager ResetGame\nclick Command OpenClosePanel OpenClosePopup HowToPopup\nclick Command GameManager ResetGame\n"
+            + "click ScreenManager ScreenManager OpenPanel GamePanel\nwait 15");
+        Assert.True(ConsoleHost.Find("SummaryPanel").activeSelf);
+        Game.Run("click UtilityManager MobileShareNative ShareScreenshot\nclick Command GameManager ShareClicked\nclick Command GameManager ShareClicked");
+        Assert.Contains("Share: image " + summary + " \"Can you beat this score? #Elev8\"", EngineHost.Output);
+        Assert.True(File.Exists(summary));
+        Assert.Equal(new[] { ("ACHIEVEMENT_ID_SHARE", 100.0) }, Social.Active.Progress);
+        Assert.Contains("\"lifetimeRoundShareCount\":1,", File.ReadAllText(Path.Combine(dataPath, "PlayerData.json")));
+
+        Game.Run("click Command GameManager ResetGame\nclick Command GameManager ShareClicked");
+        Assert.Equal(2, Game.Get<PlayerData>().playerState.lifetimeRoundShareCount);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void EachLinkOpensItsAddress()
+    {
+        Game.Start();
+        Game.Run("click UtilityManager RateUs RequestRating\nclick UtilityManager FacebookLike OpenFacebookPage\nclick UtilityManager TwitterFollow GoToTwitter\n"
+            + "click UtilityManager PrivacyPolicy GoToPrivacyPolicy\nclick UtilityManager SupportEmail SendSupportEmail");
+        string[] urls = EngineHost.Output.Where(l => l.StartsWith("OpenURL: ")).Select(l => l.Substring(9)).ToArray();
+        Assert.Equal(new[] { "https://play.google.com/store/apps/details?id=com.elsavan.elev8.test&hl=en", "fb://page/FACEBOOK_PAGE_ID", "https://facebook.com/FACEBOOK_PAGE_ID",
+            "https://twitter.com/intent/follow?user_id=YOUR_TWITTER_USER_ID", "http://studio.example/privacy-policy.html" }, urls.Take(5));
+        Assert.StartsWith("mailto:support@gamestudio.example?subject=Subject%20Here&body=Thank%20you%20for%20taking%20the%20time%20to%20contact%20us.%20%20If", urls[5]);
+        Assert.Contains("Elev8%2C%20please", urls[5]);
+        Assert.DoesNotContain("+", urls[5]);
+    }
+}

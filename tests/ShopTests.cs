@@ -1,0 +1,193 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using EasyMobile;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ShopTests
+{
+    static string Label(string name) => ConsoleHost.Find(name).GetComponent<TextMeshProUGUI>().text;
+    static bool Enabled(GameObject button) => button.GetComponent<Button>().interactable;
+
+    [Fact]
+    public void ShopShowsPricesAndPiggybankAndAnUnpaidPurchaseChangesNothing()
+    {
+        string dataPath = Game.Start();
+        Shop shop = Game.Get<Shop>();
+        PlayerState state = Game.Get<PlayerData>().playerState;
+        Game.Run("click Command OpenClosePanel OpenClosePopup ShopPanel\nclick Command Shop show true\nshow");
+        Assert.Contains("panels: MainMenuPanel, ShopPanel", EngineHost.Output);
+        Assert.Equal(new[] { "$0.99", "$1.99", "$2.99", "100", "1" },
+            new[] { "BittyBankCost", "DoubleTheBitsCost", "RemoveAdsCost", "PiggyBank", "PiggyBankMultiplier" }.Select(Label));
+
+        Game.Run("click Command Shop PurchaseBittyBank\nclick Command Shop PurchaseDoubler\nclick Command Shop PurchaseRemoveAds");
+        foreach (string product in new[] { "Bitty Bank", "Double the Bits", "Remove Ads" })
+            Assert.Contains("Alert: Purchased Failed - The purchase of product " + product + " has failed.", EngineHost.Output);
+        GameObject modal = ConsoleHost.Find("ModalWindow");
+        Assert.True(modal.GetComponent<Animator>().GetBool("Open"));
+        Assert.False(modal.activeSelf);
+        Assert.Equal((0, 100f, 1f), (state.Currency, state.PiggybankTotal, state.PiggybankMultiplier));
+        Assert.True(Enabled(shop.DoubleTheBitsButton) && Enabled(shop.RemoveAdsButton));
+        Assert.False(AdManager.IsAdRemoved());
+        Assert.Contains("\"Currency\":0,", File.ReadAllText(Path.Combine(dataPath, "PlayerData.json")));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void PaidPurchasesClaimThePiggybankDoubleTheRoundAndRemoveAds()
+    {
+        string dataPath = Game.NewDataPath();
+        ConsoleHost.Start(dataPath, 1);
+        IAPManager.MarkPaidForTest("Remove Ads"); // owned before the game starts
+        EngineHost.Frame();
+        Shop shop = Game.Get<Shop>();
+        GameManager gm = Game.Get<GameManager>();
+        PlayerData data = Game.Get<PlayerData>();
+        IAPManager.MarkPaidForTest("Double the Bits");
+        IAPManager.MarkPaidForTest("Bitty Bank");
+
+        gm.MoneyEarned = 3; // the summary's doubler, outside the shop
+        Game.Run("click Command Shop PurchaseDoubler");
+        Assert.Equal((6, 6), (gm.MoneyEarned, data.playerState.Currency));
+        Assert.False(Enabled(shop.DoubleTheBitsButton));
+
+        Game.Run("click Command Shop show true");
+        Assert.False(Enabled(shop.RemoveAdsButton));
+        data.playerState.PiggybankTotal = 150.2f;
+        Game.Run("click Command Shop PurchaseBittyBank\nclick Command Shop PurchaseRemoveAds");
+        Assert.Equal((157, 100f, 1.5f), (data.playerState.Currency, data.playerState.PiggybankTotal, data.playerState.PiggybankMultiplier));
+        Assert.Equal("100", Label("PiggyBank"));
+        Assert.True(AdManager.IsAdRemoved());
+        Assert.Equal(3, EngineHost.Output.Count(l => l.StartsWith("Alert: Purchased Completed")));
+        Assert.Contains("\"Currency\":157,", File.ReadAllText(Path.Combine(dataPath, "PlayerData.json")));
+    }
+
+    [Fact]
+    public void ProductListRestoreAndTheReceiptViewer()
+    {
+        Game.Start();
+        InAppPurchase iap = Game.Get<InAppPurchase>();
+        Game.Run("click Command InAppPurchase ViewReceipt\nclick Command InAppPurchase Purchase\nclick Command InAppPurchase RestorePurchases");
+        Assert.Equal(2, EngineHost.Output.Count(l => l == "Alert: Alert - Please select a product."));
+        Assert.Contains("Alert: Restore Completed - Your purchases have been restored successfully.", EngineHost.Output);
+        Assert.False(ConsoleHost.Find("ModalWindow").activeSelf);
+
+        Game.Run("click Command InAppPurchase SelectProduct\npick Remove Ads\nclick Command InAppPurchase Purchase\nclick Command InAppPurchase ViewReceipt");
+        Assert.Equal("Selected product: Remove Ads (NonConsumable)", iap.selectedProductInfo.text);
+        Assert.Contains("IAP: purchase of Remove Ads failed, not paid", EngineHost.Output);
+        Assert.StartsWith("Alert: Alert - The receipt of this product could not be retrieved.", EngineHost.Output.Last());
+        Assert.False(iap.receiptViewer.activeSelf);
+
+        IAPManager.MarkPaidForTest("Remove Ads");
+        Game.Run("click Command InAppPurchase Purchase\nclick Command InAppPurchase ViewReceipt\nshow");
+        Assert.True(AdManager.IsAdRemoved());
+        Assert.StartsWith("  ReceiptText: - Package Name: com.example.game / - Product ID: remove_ads / - Purchase Date: ", EngineHost.Output.Single(l => l.Contains("ReceiptText")));
+        Game.Run("click Command InAppPurchase HideReceiptViewer");
+        Assert.False(iap.receiptViewer.activeSelf);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void RewardedAdButtonCountsDownTheCooldownAndFreesAfterIt()
+    {
+        Game.Start();
+        Shop shop = Game.Get<Shop>();
+        PlayerState state = Game.Get<PlayerData>().playerState;
+        string watched(int secondsAgo) => DateTime.Now.AddSeconds(-secondsAgo).ToString();
+        state.adQueueTimeWatched = new[] { watched(100), watched(475), watched(300) }.ToList();
+        Game.Run("click Command Shop show true\nwait 1");
+        Assert.Matches("^Watch again in: 02:0[45]$", Label("WatchAdRemainingTime"));
+        Assert.False(Enabled(shop.RewardedAdsButton) || shop.RewardedAdsFreeBadge.activeSelf);
+        Assert.True(shop.RewardedAdsButton.GetComponent<Animator>().GetBool("Disabled"));
+
+        state.adQueueTimeWatched[1] = watched(700);
+        Game.Run("wait 1");
+        Assert.Equal("", Label("WatchAdRemainingTime"));
+        Assert.True(Enabled(shop.RewardedAdsButton) && shop.RewardedAdsFreeBadge.activeSelf);
+    }
+
+    [Theory]
+    [InlineData(0, 10)]
+    [InlineData(400, 16)]
+    [InlineData(5000, 20)] // 10 + sqrt(5000) x 0.33 = 33, capped
+    public void RewardedAdPaysItsFormulaSavedAndRolledUp(int lifetime, int reward)
+    {
+        string dataPath = Game.Start();
+        PlayerState state = Game.Get<PlayerData>().playerState;
+        state.lifetimeCurrencyEarned = lifetime;
+        Game.Run("click Command AdvertisementManager ShowRewardedAdOutOfGame\nwait 3");
+        Assert.Contains("Ad: rewarded (UnityAds) shown", EngineHost.Output); // the built-in networks: the config server is not reached
+        Assert.Equal(reward, state.Currency);
+        Assert.Single(state.adQueueTimeWatched);
+        Assert.Equal(reward.ToString(), Label("Currency"));
+        Assert.Contains("\"Currency\":" + reward + ",", File.ReadAllText(Path.Combine(dataPath, "PlayerData.json")));
+        Game.Get<GameManager>().AudioGameObject.GetComponent<AudioManager>().m_MasterMixer.GetFloat("masterVolume", out float volume);
+        Assert.Equal(0f, volume);
+    }
+
+    [Fact]
+    public void InterstitialEveryThirdPlayAndBannerUntilAdsAreRemoved()
+    {
+        Game.Start();
+        PlayerState state = Game.Get<PlayerData>().playerState;
+        int shown() => EngineHost.Output.Count(l => l.StartsWith("Ad: interstitial ("));
+        for (state.NumberOfPlayThroughs = 0; state.NumberOfPlayThroughs <= 7; state.NumberOfPlayThroughs++)
+            Game.Run("click Command AdvertisementManager ShowInterstitialAdInterval");
+        Assert.Equal(2, shown());
+        Assert.Equal(6, EngineHost.Output.Count(l => l == "No ad shown this round"));
+
+        Game.Run("click Command AdvertisementManager ShowBannerAd\nclick Command AdvertisementManager HideBannerAd");
+        Assert.Contains("Ad: banner hidden", EngineHost.Output);
+        Assert.Single(EngineHost.Output, l => l.StartsWith("Ad: banner ("));
+
+        state.NumberOfPlayThroughs = 6;
+        Game.Run("click Command AdvertisementManager RemoveAds\nclick Command AdvertisementManager ShowInterstitialAdInterval\nclick Command AdvertisementManager ShowBannerAd");
+        Assert.Equal(2, shown());
+        Assert.Single(EngineHost.Output, l => l.StartsWith("Ad: banner ("));
+        Game.Run("click Command AdvertisementManager ResetRemoveAds\nclick Command AdvertisementManager ShowInterstitialAdInterval");
+        Assert.Equal(3, shown());
+    }
+
+    /// <summary>The config comes through the standard HTTP proxy setting: a local proxy answers ads.json with the given reply.</summary>
+    [Theory]
+    [InlineData("200 OK", "{\"interstitialAdNetwork\":[],\"rewardedAdNetwork\":[1]}", "AdColony", 0)]
+    [InlineData("404 Not Found", "{\"rewardedAdNetwork\":[1]}", "UnityAds", 1)]
+    [InlineData("200 OK", "<html>", "UnityAds", 1)]
+    public void ServedConfigReplacesTheBuiltInOne(string status, string body, string rewarded, int interstitials)
+    {
+        var proxy = new TcpListener(IPAddress.Loopback, 0);
+        proxy.Start();
+        Task.Run(async () =>
+        {
+            while (true)
+            {
+                using TcpClient client = await proxy.AcceptTcpClientAsync();
+                var reader = new StreamReader(client.GetStream());
+                bool ads = (await reader.ReadLineAsync()).Contains("/ads.json?");
+                while (!string.IsNullOrEmpty(await reader.ReadLineAsync())) { }
+                string text = ads ? body : "", reply = ads ? status : "404 Not Found";
+                await client.GetStream().WriteAsync(Encoding.UTF8.GetBytes("HTTP/1.1 " + reply + "\r\nContent-Length: " + Encoding.UTF8.GetByteCount(text) + "\r\nConnection: close\r\n\r\n" + text));
+            }
+        });
+        IWebProxy saved = HttpClient.DefaultProxy;
+        try
+        {
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
+            Game.Start();
+        }
+        finally { HttpClient.DefaultProxy = saved; proxy.Stop(); }
+        Assert.Contains("Got ads: " + body, EngineHost.Output);
+        Game.Get<PlayerData>().playerState.NumberOfPlayThroughs = 3;
+        Game.Run("click Command AdvertisementManager ShowInterstitialAdInterval\nclick Command AdvertisementManager ShowRewardedAdOutOfGame");
+        Assert.Equal(interstitials, EngineHost.Output.Count(l => l.StartsWith("Ad: interstitial (")));
+        Assert.Contains("Ad: rewarded (" + rewarded + ") shown", EngineHost.Output);
+    }
+}
