@@ -332,6 +332,8 @@ public static class Scenes
         GameObject options = Panel("OptionsPanel", ui, false).gameObject;
         GameObject[] muteToggle = { Button("MuteOn", options.transform), Button("MuteOff", options.transform) };
         GameObject[] guideToggle = { Button("GuidesHidden", options.transform), Button("GuidesShown", options.transform) };
+        string[] toggleLabels = { "Sound muted", "Sound on", "Guides hidden", "Guides shown" };
+        for (int i = 0; i < 4; i++) Text("OptionLabel", (i < 2 ? muteToggle[i] : guideToggle[i - 2]).transform, toggleLabels[i]);
 
         // The Command object: every script that the others get from it, in this order.
         GameObject command = Obj("Command");
