@@ -117,8 +117,8 @@ public class CubeManager : MonoBehaviour {
         {
             if(Layer[i] != null)
             {
-                // The newest layer sits at the root height and older ones sit above it. With
-                // currentLayerIdx 3, slot 0 goes to y+2, slot 1 to y+1 and slot 2 to y.
+                // The newest layer sits at the root height and older ones sit below it. With
+                // currentLayerIdx 3, slot 0 goes to y-2, slot 1 to y-1 and slot 2 to y.
                 Vector3 NewPosition = new Vector3(transform.position.x, transform.position.y + ((currentLayerIdx - i) - 1), transform.position.z);
                 Layer[i].transform.position = Vector3.Lerp(Layer[i].transform.position, NewPosition, Time.deltaTime * smoothFactor);
             }
