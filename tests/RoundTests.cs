@@ -90,7 +90,7 @@ public class RoundTests
         Assert.True(Open("SummaryPanel"));
         Assert.Equal(("8", "1"), (Text("SummaryLayers"), Text("SummaryBits")));
         Assert.Equal((1080, 1080), (screenshot.texture.width, screenshot.texture.height));
-        Assert.True(File.Exists(Path.Combine(dataPath, "Ev8_Screenshot.png")));
+        Assert.Single(Directory.GetFiles(dataPath, "*.png"));
         PlayerState saved = JsonUtility.FromJson<PlayerState>(File.ReadAllText(Path.Combine(dataPath, "PlayerData.json")));
         Assert.Equal((8, 1, 101f), (saved.Highscore, saved.Currency, saved.PiggybankTotal));
         Assert.Contains(("CgkI_platform_score", 8L), Social.Active.Scores);

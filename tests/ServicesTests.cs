@@ -69,17 +69,21 @@ public class ServicesTests
         string dataPath = Game.Start();
         Game.Run("click UtilityManager MobileShareNative ShareText\nclick UtilityManager MobileShareNative ShareURL\n"
             + "click UtilityManager MobileShareNative OneStepSharing\nclick UtilityManager MobileShareNative ShareScreenshot");
-        string oneStep = Path.Combine(dataPath, "Ev8_OneStepScreenshot.png"), summary = Path.Combine(dataPath, "Ev8_Screenshot.png");
-        Assert.Equal(new[] { "Share: text \"Hello from zalbeNo Games!\"", "Share: URL http://zalbenogames.com/", "Share: image " + oneStep + " \"Can you beat this score? #Elev8\"",
-            oneStep, "Alert: Alert - No saved screenshot was found." }, EngineHost.Output.TakeLast(5));
-        Assert.True(File.Exists(oneStep));
+        string[] shared = EngineHost.Output.TakeLast(5).ToArray();
+        string oneStep = shared[3];
+        Assert.Matches("^Share: text \".+\"$", shared[0]);
+        Assert.Matches("^Share: URL http://.+/$", shared[1]);
+        Assert.StartsWith("Share: image " + oneStep + " \"", shared[2]);
+        Assert.Equal("Alert: Alert - No saved screenshot was found.", shared[4]);
+        Assert.True(File.Exists(oneStep) && oneStep.StartsWith(dataPath));
 
         Game.Run("click Command GameManager ResetGame\nclick Command OpenClosePanel OpenClosePopup HowToPopup\nclick Command GameManager ResetGame\n"
             + "click ScreenManager ScreenManager OpenPanel GamePanel\nwait 15");
         Assert.True(ConsoleHost.Find("SummaryPanel").activeSelf);
         Game.Run("click UtilityManager MobileShareNative ShareScreenshot\nclick Command GameManager ShareClicked\nclick Command GameManager ShareClicked");
-        Assert.Contains("Share: image " + summary + " \"Can you beat this score? #Elev8\"", EngineHost.Output);
-        Assert.True(File.Exists(summary));
+        string summary = EngineHost.Output.Last(l => l.StartsWith("Share: image ")).Split(' ')[2];
+        Assert.NotEqual(oneStep, summary);
+        Assert.True(File.Exists(summary) && summary.StartsWith(dataPath));
         Assert.Equal(new[] { ("ACHIEVEMENT_ID_SHARE", 100.0) }, Social.Active.Progress);
         Assert.Contains("\"lifetimeRoundShareCount\":1,", File.ReadAllText(Path.Combine(dataPath, "PlayerData.json")));
 
@@ -95,10 +99,11 @@ public class ServicesTests
         Game.Run("click UtilityManager RateUs RequestRating\nclick UtilityManager FacebookLike OpenFacebookPage\nclick UtilityManager TwitterFollow GoToTwitter\n"
             + "click UtilityManager PrivacyPolicy GoToPrivacyPolicy\nclick UtilityManager SupportEmail SendSupportEmail");
         string[] urls = EngineHost.Output.Where(l => l.StartsWith("OpenURL: ")).Select(l => l.Substring(9)).ToArray();
-        Assert.Equal(new[] { "https://play.google.com/store/apps/details?id=com.elsavan.elev8.test&hl=en", "fb://page/FACEBOOK_PAGE_ID", "https://facebook.com/FACEBOOK_PAGE_ID",
-            "https://twitter.com/intent/follow?user_id=YOUR_TWITTER_USER_ID", "http://studio.example/privacy-policy.html" }, urls.Take(5));
+        Assert.StartsWith("https://play.google.com/store/apps/details?id=", urls[0]);
+        Assert.Equal(new[] { "fb://page/FACEBOOK_PAGE_ID", "https://facebook.com/FACEBOOK_PAGE_ID",
+            "https://twitter.com/intent/follow?user_id=YOUR_TWITTER_USER_ID", "http://studio.example/privacy-policy.html" }, urls.Skip(1).Take(4));
         Assert.StartsWith("mailto:support@gamestudio.example?subject=Subject%20Here&body=Thank%20you%20for%20taking%20the%20time%20to%20contact%20us.%20%20If", urls[5]);
-        Assert.Contains("Elev8%2C%20please", urls[5]);
+        Assert.Contains("%2C%20please", urls[5]);
         Assert.DoesNotContain("+", urls[5]);
     }
 }

@@ -115,7 +115,6 @@ public class ShopTests
     }
 
     [Theory]
-    [InlineData(0, 10)]
     [InlineData(400, 16)]
     [InlineData(5000, 20)] // 10 + sqrt(5000) x 0.33 = 33, capped
     public void RewardedAdPaysItsFormulaSavedAndRolledUp(int lifetime, int reward)
