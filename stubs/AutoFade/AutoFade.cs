@@ -12,7 +12,7 @@ public class AutoFade : MonoBehaviour
     float alpha;
     bool fading;
 
-    public static bool Fading => instance != null && instance.fading;
+    static bool Fading => instance != null && instance.fading;
 
     public static void LoadLevel(int level, float fadeOutTime, float fadeInTime, Color color)
     {

@@ -20,10 +20,8 @@ namespace EasyMobile
 
     public sealed class AdLocation
     {
-        public static readonly AdLocation Default = new AdLocation("Default");
-        public string Name { get; }
-        AdLocation(string name) { Name = name; }
-        public override string ToString() => Name;
+        public static readonly AdLocation Default = new AdLocation();
+        AdLocation() { }
     }
 
     /// <summary>Ads without an ad service: None is no network and never has an ad; every other network always has one.</summary>

@@ -92,9 +92,7 @@ namespace EasyMobile
         {
             IAPProduct p = GetIAPProductByName(productName);
             if (p == null) return null;
-            string digits = new string((p.Price ?? "").Where(c => char.IsDigit(c) || c == '.').ToArray());
-            decimal.TryParse(digits, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal price);
-            return new ProductMetadata(p.Price, p.Title, p.Description, "USD", price);
+            return new ProductMetadata(p.Price, p.Title, p.Description);
         }
 
         public static AppleInAppPurchaseReceipt GetAppleIAPReceipt(string productName)

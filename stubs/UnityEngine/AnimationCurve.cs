@@ -14,18 +14,11 @@ namespace UnityEngine
     {
         Keyframe[] sorted;
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get => (Keyframe[])sorted.Clone();
-            set
-            {
-                sorted = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-                Array.Sort(sorted, (a, b) => a.time.CompareTo(b.time));
-            }
+            sorted = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+            Array.Sort(sorted, (a, b) => a.time.CompareTo(b.time));
         }
-        public int length => sorted.Length;
 
         public float Evaluate(float time)
         {

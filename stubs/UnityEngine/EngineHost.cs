@@ -302,7 +302,7 @@ namespace UnityEngine
         {
             var copy = new GameObject(source.name, source.transform is RectTransform)
             {
-                activeSelfFlag = source.activeSelfFlag, tag = source.tag, layer = source.layer
+                activeSelfFlag = source.activeSelfFlag
             };
             map[source] = copy;
             map[source.transform] = copy.transform;
@@ -384,7 +384,6 @@ namespace UnityEngine
             if (m == null) { Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called."); return; }
             invokes.Add(new Invocation { owner = owner, method = method, next = Time.timeAsDouble + time, repeat = repeat });
         }
-        internal static void CancelInvokes(MonoBehaviour owner) => invokes.RemoveAll(i => i.owner == owner);
 
         class Invocation
         {

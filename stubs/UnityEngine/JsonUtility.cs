@@ -29,17 +29,10 @@ namespace UnityEngine
 
         public static string ToJson(object obj)
         {
-            return ToJson(obj, false);
-        }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
             if (obj == null)
                 return "";
             var options = new JsonWriterOptions
             {
-                Indented = prettyPrint,
-                IndentSize = 4,
                 Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
             };
             using (var stream = new MemoryStream())
@@ -65,15 +58,6 @@ namespace UnityEngine
             object obj = Create(type);
             Populate(obj, ParseRoot(json), 0);
             return obj;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null)
-                throw new ArgumentNullException(nameof(objectToOverwrite));
-            if (string.IsNullOrEmpty(json))
-                return;
-            Populate(objectToOverwrite, ParseRoot(json), 0);
         }
 
         private static JsonElement ParseRoot(string json)

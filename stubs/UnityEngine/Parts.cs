@@ -28,7 +28,6 @@ namespace UnityEngine
         public Material material
         {
             get => instance ??= m_SharedMaterial != null ? new Material(m_SharedMaterial) : new Material();
-            set => instance = value;
         }
     }
 
@@ -43,13 +42,11 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
     public class Light : Behaviour
     {
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 
     public class Camera : Behaviour
@@ -61,17 +58,13 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        public float time = 5f;
-        public int positionCount { get; private set; }
         /// <summary>Forgets the points drawn so far.</summary>
-        public void Clear() => positionCount = 0;
+        public void Clear() { }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
     }
 
     public class Texture : Object
@@ -117,7 +110,6 @@ namespace UnityEngine
     public struct AnimatorClipInfo
     {
         public AnimationClip clip;
-        public float weight;
     }
 
     /// <summary>Holds the parameters that scripts set; the clip is the one that its current state plays.</summary>
@@ -141,34 +133,24 @@ namespace UnityEngine
         public bool GetBool(int id) => bools.TryGetValue(id, out bool v) && v;
         /// <summary>A trigger stays set (and reads true through GetBool) until it is reset.</summary>
         public void SetTrigger(string name) => SetBool(name, true);
-        public void ResetTrigger(string name) => SetBool(name, false);
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
-            currentClip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = currentClip, weight = 1f } };
+            currentClip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = currentClip } };
     }
 
     public class AudioClip : Object
     {
-        public float length;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, length = (float)lengthSamples / frequency };
+            new AudioClip { name = name };
     }
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public float volume = 1f;
-        public bool mute, loop;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; EngineHost.Print("Sound: play " + clip?.name); }
-        public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale) => EngineHost.Print("Sound: " + clip?.name);
     }
 
-    public class Collider : Component
-    {
-        public bool enabled = true;
-    }
+    public class Collider : Component { }
 
     public class BoxCollider : Collider { }
 
@@ -176,8 +158,6 @@ namespace UnityEngine
     {
         internal static readonly List<Rigidbody> all = new List<Rigidbody>();
         public Vector3 velocity;
-        public float mass = 1f;
-        public bool useGravity = true, isKinematic;
         public Rigidbody() { all.Add(this); }
 
         /// <summary>
@@ -192,7 +172,7 @@ namespace UnityEngine
             if (explosionRadius > 0f && distance > explosionRadius) return;
             float falloff = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
             Vector3 direction = away.sqrMagnitude > 0f ? away.normalized : Vector3.up;
-            velocity += direction * (explosionForce * falloff * Physics.fixedDeltaTime / mass);
+            velocity += direction * (explosionForce * falloff * Physics.fixedDeltaTime);
         }
     }
 
@@ -203,7 +183,7 @@ namespace UnityEngine
 
         public static Collider[] OverlapSphere(Vector3 position, float radius) =>
             EngineHost.LiveObjects.Where(g => g.activeInHierarchy && Vector3.Distance(g.transform.position, position) <= radius)
-                .SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled).ToArray();
+                .SelectMany(g => g.GetComponents<Collider>()).ToArray();
 
         /// <summary>Moves every body of the running scene by its velocity, under gravity.</summary>
         internal static void Step()
@@ -211,8 +191,8 @@ namespace UnityEngine
             Rigidbody.all.RemoveAll(b => b.destroyed);
             foreach (Rigidbody body in Rigidbody.all)
             {
-                if (body.gameObject == null || !body.gameObject.live || !body.gameObject.activeInHierarchy || body.isKinematic) continue;
-                if (body.useGravity) body.velocity += gravity * Time.deltaTime;
+                if (body.gameObject == null || !body.gameObject.live || !body.gameObject.activeInHierarchy) continue;
+                body.velocity += gravity * Time.deltaTime;
                 body.transform.position += body.velocity * Time.deltaTime;
             }
         }
@@ -237,28 +217,24 @@ namespace UnityEngine
     {
         public struct DrawCall
         {
-            public Rect rect;
             public Texture texture;
             public string text;
         }
         public static readonly List<DrawCall> Drawn = new List<DrawCall>();
         internal static void BeginFrame() => Drawn.Clear();
-        public static void DrawTexture(Rect position, Texture image) => Drawn.Add(new DrawCall { rect = position, texture = image });
-        public static void Label(Rect position, string text, GUIStyle style) => Drawn.Add(new DrawCall { rect = position, text = text });
+        public static void DrawTexture(Rect position, Texture image) => Drawn.Add(new DrawCall { texture = image });
+        public static void Label(Rect position, string text, GUIStyle style) => Drawn.Add(new DrawCall { text = text });
     }
 
     /// <summary>A web request: a real HTTP GET, done when the request is made (through HttpClient.DefaultProxy, which the HTTP_PROXY setting fills).</summary>
     public class WWW : CustomYieldInstruction
     {
-        public string url { get; }
         public string text { get; } = "";
         public string error { get; }
-        public bool isDone => true;
         public override bool keepWaiting => false;
 
         public WWW(string url)
         {
-            this.url = url;
             try
             {
                 using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
@@ -331,17 +307,7 @@ namespace UnityEngine.Advertisements
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-
-    [Serializable]
-    public class UnityEvent
-    {
-        [NonSerialized] readonly List<UnityAction> listeners = new List<UnityAction>();
-        public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void Invoke() { foreach (UnityAction a in listeners.ToList()) a(); }
-    }
 
     [Serializable]
     public class UnityEvent<T0>

@@ -9,16 +9,12 @@ namespace UnityEngine.Purchasing
         public string localizedPriceString { get; }
         public string localizedTitle { get; }
         public string localizedDescription { get; }
-        public string isoCurrencyCode { get; }
-        public decimal localizedPrice { get; }
 
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        public ProductMetadata(string priceString, string title, string description)
         {
             localizedPriceString = priceString;
             localizedTitle = title;
             localizedDescription = description;
-            isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
         }
     }
 }
@@ -36,8 +32,8 @@ namespace UnityEngine.Purchasing.Security
         public DateTime purchaseDate { get; internal set; }
         public string transactionID { get; internal set; }
         public int quantity { get; internal set; }
-        public DateTime cancellationDate { get; internal set; }
-        public DateTime subscriptionExpirationDate { get; internal set; }
+        public DateTime cancellationDate { get; }
+        public DateTime subscriptionExpirationDate { get; }
     }
 
     /// <summary>One purchase as written in a Google Play receipt.</summary>

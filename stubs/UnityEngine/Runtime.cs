@@ -9,32 +9,28 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static double now, sinceLevelLoad, realtime;
+        static double now, sinceLevelLoad;
         public static float timeScale = 1f;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time => (float)now;
         public static double timeAsDouble => now;
         public static float timeSinceLevelLoad => (float)sinceLevelLoad;
-        public static float realtimeSinceStartup => (float)realtime;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             now += deltaTime;
             sinceLevelLoad += deltaTime;
-            realtime += dt;
         }
         internal static void LevelLoaded() => sinceLevelLoad = 0;
         internal static void Reset()
         {
-            now = sinceLevelLoad = realtime = 0;
+            now = sinceLevelLoad = 0;
             frameCount = 0;
             timeScale = 1f;
-            deltaTime = unscaledDeltaTime = 0f;
+            deltaTime = 0f;
         }
     }
 
@@ -64,31 +60,25 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => EngineHost.Print(message?.ToString());
-        public static void LogWarning(object message) => EngineHost.Print("Warning: " + message);
         public static void LogError(object message) => EngineHost.Print("Error: " + message);
         public static void LogException(Exception exception) => EngineHost.Print("Exception: " + exception);
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 
     /// <summary>A running coroutine: steps its routine and waits on what it yields.</summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -162,7 +152,7 @@ namespace UnityEngine
         }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal int sceneIndex;
         public bool allowSceneActivation = true;

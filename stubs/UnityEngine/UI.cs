@@ -5,22 +5,17 @@ using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-    public class Graphic : Behaviour
-    {
-        public Color color = Color.white;
-    }
-
-    public class Image : Graphic
+    public class Image : Behaviour
     {
         public float fillAmount = 1f;
     }
 
-    public class RawImage : Graphic
+    public class RawImage : Behaviour
     {
         public Texture texture;
     }
 
-    public class Text : Graphic
+    public class Text : Behaviour
     {
         public string text = "";
     }
@@ -30,16 +25,11 @@ namespace UnityEngine.UI
         public bool interactable = true;
     }
 
-    public class Button : Selectable
-    {
-        public UnityEvent onClick = new UnityEvent();
-    }
+    public class Button : Selectable { }
 
     public class Slider : Selectable
     {
-        public float minValue, maxValue = 1f;
-        [SerializeField] float m_Value;
-        public float value { get => m_Value; set => m_Value = Mathf.Clamp(value, minValue, maxValue); }
+        public float value;
     }
 
     public class Scrollbar : Selectable
@@ -64,7 +54,6 @@ namespace UnityEngine.UI
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
     }
 
     public class Canvas : Behaviour { }
@@ -119,7 +108,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public RaycastResult pointerCurrentRaycast;
-        public Vector2 position, delta;
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 }
