@@ -58,13 +58,14 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        /// <summary>Forgets the points drawn so far.</summary>
+        /// <summary>Forgets the points drawn so far; with no renderer here the trail keeps none.</summary>
         public void Clear() { }
     }
 
     public class ParticleSystem : Component
     {
-        public void Play() { }
+        public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = true;
     }
 
     public class Texture : Object
