@@ -293,6 +293,8 @@ public class StripSpawner : MonoBehaviour
             Destroy(go);
         }
         cachedStrips.Clear();
+        randomStripsAvailable.Clear();
+        randomStripsInUse.Clear();
 
         nextLayerToSpawn = 1;
         // Create all the game objects.

@@ -29,6 +29,20 @@ public class RoundRulesTests
     }
 
     [Fact]
+    public void ARandomColourSkinHandsOutEachCachedStripOnceAlsoInTheNextRound()
+    {
+        Game.Start();
+        Game.Get<PlayerData>().playerState.SkinSelected = 2;
+        Game.Run("click Command GameManager ResetGame\nclick Command GameManager ResetGame\nclick Command GameManager ResetGame");
+        StripSpawner spawner = Game.Get<StripSpawner>();
+        SkinDefinition.SkinData skin = Game.Get<SkinManager>().getSkinById(2);
+        Assert.True(skin.randomColourOrder);
+        for (int i = 0; i < 16; i++) spawner.SpawnIndividualStrip(skin, Strip.STRIP_TYPE.PLATFORM, 0);
+        Assert.Equal(16, spawner.StripsSpawned.Distinct().Count());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
     public void SpawnOddsGrowWithTheScoreAndTrapsNeverShareThePlatformsLane()
     {
         List<(int lane, bool trap)[]> start = SpawnTicks(0, 200), late = SpawnTicks(130, 300);
