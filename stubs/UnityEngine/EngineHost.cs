@@ -31,7 +31,6 @@ namespace UnityEngine
         internal static readonly List<AsyncOperation> sceneOperations = new List<AsyncOperation>();
         internal static readonly HashSet<string> keysDown = new HashSet<string>();
         internal static event Action OnFrame;
-        internal static event Action OnLateFrame;
         internal static event Action OnReset;
 
         public static IEnumerable<GameObject> LiveObjects => objects.Where(g => !g.destroyed);
@@ -78,7 +77,7 @@ namespace UnityEngine
         {
             foreach (GameObject g in Tree(go))
             {
-                g.live = false; g.prefab = true;
+                g.live = false;
                 objects.Remove(g);
                 foreach (Component c in g.components) if (c is MonoBehaviour mb) behaviours.Remove(mb);
             }
@@ -118,7 +117,6 @@ namespace UnityEngine
             inEndOfFrame = true;
             foreach (Coroutine co in coroutines.ToList()) if (co.endOfFrame && co.frame <= Time.frameCount) co.Step();
             inEndOfFrame = false;
-            OnLateFrame?.Invoke();
             DestroyDue();
             if (pendingScene >= 0) LoadNow();
             keysDown.Clear();
@@ -176,7 +174,7 @@ namespace UnityEngine
 
         internal static void Register(GameObject go)
         {
-            if (go.live || go.prefab) return;
+            if (go.live) return;
             go.live = true;
             objects.Add(go);
             foreach (Component c in go.components) if (c is MonoBehaviour mb) behaviours.Add(mb);
@@ -394,7 +392,7 @@ namespace UnityEngine
             public void Tick()
             {
                 if (owner.destroyed || !owner.gameObject.activeInHierarchy || Time.timeAsDouble < next) return;
-                if (repeat > 0f) next += repeat; else invokes.Remove(this);
+                next += repeat;
                 Call(owner, method);
             }
         }

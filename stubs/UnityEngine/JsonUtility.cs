@@ -79,14 +79,6 @@ namespace UnityEngine
 
         // ---- type rules ----
 
-        private static bool IsEngineObject(Type type)
-        {
-            for (Type t = type; t != null; t = t.BaseType)
-                if (t.FullName == "UnityEngine.Object")
-                    return true;
-            return false;
-        }
-
         private static bool IsNumber(Type t)
         {
             switch (Type.GetTypeCode(t))
@@ -114,7 +106,7 @@ namespace UnityEngine
         private static bool IsComposite(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t.IsAbstract || t.IsInterface || t.IsArray || t.IsPointer
-                || t.ContainsGenericParameters || typeof(Delegate).IsAssignableFrom(t) || IsEngineObject(t))
+                || t.ContainsGenericParameters || typeof(Delegate).IsAssignableFrom(t) || typeof(Object).IsAssignableFrom(t))
                 return false;
             if (t.IsValueType && t.Namespace == "UnityEngine")
                 return true;

@@ -51,7 +51,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool activeSelfFlag = true, live, prefab, dontDestroyOnLoad;
+        internal bool activeSelfFlag = true, live, dontDestroyOnLoad;
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
 

@@ -113,10 +113,6 @@ namespace UnityEngine
                 }
                 switch (top.Current)
                 {
-                    case null:
-                        int next = Time.frameCount + 1;
-                        waitUntil = () => Time.frameCount >= next;
-                        return;
                     case WaitForSeconds w:
                         double until = Time.timeAsDouble + w.seconds;
                         waitUntil = () => Time.timeAsDouble >= until;
@@ -137,7 +133,7 @@ namespace UnityEngine
                     case IEnumerator nested:
                         stack.Push(nested);
                         continue;
-                    default:
+                    default: // null, or anything else: the next frame
                         int after = Time.frameCount + 1;
                         waitUntil = () => Time.frameCount >= after;
                         return;
