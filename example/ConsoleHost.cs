@@ -2,15 +2,15 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// Does Unity's part for the game on a console: loads the scenes, runs 60 frames a second and passes on the
-/// typed commands (wait, key, click, pick, pause, show).
+/// typed commands (wait, key, click, hold, drag, pick, pause, show).
 /// </summary>
 public static class ConsoleHost
 {
@@ -49,13 +49,15 @@ public static class ConsoleHost
         string rest = string.Join(" ", words.Skip(1));
         switch (words[0])
         {
-            case "wait": EngineHost.RunSeconds(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+            case "wait": EngineHost.RunSeconds(Seconds(rest)); break;
             case "key": EngineHost.PressKey(rest); EngineHost.Frame(); break;
-            case "click" when words.Length >= 4: Click(words[1], words[2], words[3], string.Join(" ", words.Skip(4))); EngineHost.Frame(); break;
+            case "click": Click(rest); EngineHost.Frame(); break;
+            case "hold" when words.Length == 3: Hold(words[1], Seconds(words[2])); break;
+            case "drag" when words.Length == 3: Drag(words[1], Seconds(words[2])); break;
             case "pick": Pick(rest); EngineHost.Frame(); break;
             case "pause": EngineHost.ApplicationPause(rest == "on"); EngineHost.Frame(); break;
             case "show": Show(); break;
-            default: EngineHost.Print("Unknown command: " + line + " (wait S, key K, click OBJECT COMPONENT METHOD [ARG], pick TITLE, pause on|off, show)"); break;
+            default: EngineHost.Print("Unknown command: " + line + " (wait S, key K, click NAME, hold NAME S, drag NAME DX, pick TITLE, pause on|off, show)"); break;
         }
     }
 
@@ -67,35 +69,72 @@ public static class ConsoleHost
         return EngineHost.LiveObjects.Where(g => g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).Skip(index).FirstOrDefault();
     }
 
-    /// <summary>Calls a component's method as a button's OnClick does, with the argument read by the parameter's type.</summary>
-    public static void Click(string objectName, string componentName, string methodName, string argument)
+    static float Seconds(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+
+    static bool CanPress(Button button) => button != null && button.gameObject.activeInHierarchy && button.interactable;
+
+    /// <summary>Taps the object: a shown, interactable button's OnClick, else the nearest event trigger's pointer click.</summary>
+    public static void Click(string name)
     {
-        GameObject go = Find(objectName);
-        Component component = go?.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == componentName);
-        int count = argument.Length > 0 ? 1 : 0;
-        MethodInfo method = component?.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-            .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == count);
-        if (method == null)
-        {
-            EngineHost.Print("No " + componentName + "." + methodName + " with " + count + " argument(s) on " + objectName);
-            return;
-        }
-        object[] args = count == 0 ? new object[0] : new[] { Argument(method.GetParameters()[0].ParameterType, argument) };
-        try { method.Invoke(component, args); }
-        catch (TargetInvocationException e) { EngineHost.Report(e.InnerException); }
+        GameObject go = Find(name);
+        Button button = go?.GetComponent<Button>();
+        if (CanPress(button)) Raise(button.onClick.Invoke);
+        else if (!Trigger(go, EventTriggerType.PointerClick)) EngineHost.Print(name + " can't be pressed now.");
     }
 
-    static object Argument(Type type, string text)
+    /// <summary>Presses the object down, runs the frames of the given seconds and lets it go.</summary>
+    public static void Hold(string name, float seconds)
     {
-        if (type == typeof(int)) return int.Parse(text, CultureInfo.InvariantCulture);
-        if (type == typeof(float)) return float.Parse(text, CultureInfo.InvariantCulture);
-        if (type == typeof(bool)) return bool.Parse(text);
-        if (type == typeof(string)) return text;
-        GameObject target = Find(text);
-        if (type == typeof(GameObject)) return target;
-        if (typeof(BaseEventData).IsAssignableFrom(type))
-            return new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { gameObject = target } };
-        return target?.GetComponent(type);
+        GameObject go = Find(name);
+        if (!Trigger(go, EventTriggerType.PointerDown))
+        {
+            EngineHost.Print(name + " can't be pressed now.");
+            return;
+        }
+        EngineHost.RunSeconds(seconds);
+        Trigger(go, EventTriggerType.PointerUp);
+        EngineHost.Frame();
+    }
+
+    /// <summary>Drags the scroll view: begins the drag, moves its content by dx over a few frames and ends it.</summary>
+    public static void Drag(string name, float dx)
+    {
+        GameObject go = Find(name);
+        ScrollRect view = go?.GetComponent<ScrollRect>();
+        if (view == null || !go.activeInHierarchy)
+        {
+            EngineHost.Print(name + " can't be dragged now.");
+            return;
+        }
+        const int frames = 6;
+        Trigger(go, EventTriggerType.BeginDrag);
+        for (int i = 0; i < frames; i++)
+        {
+            Vector2 p = view.content.anchoredPosition;
+            view.content.anchoredPosition = new Vector2(p.x + dx / frames, p.y);
+            EngineHost.Frame();
+        }
+        Trigger(go, EventTriggerType.EndDrag);
+        EngineHost.Frame();
+    }
+
+    /// <summary>Raises the event's entries on the nearest event trigger at or above a shown object, with the object as the raycast's.</summary>
+    static bool Trigger(GameObject go, EventTriggerType type)
+    {
+        if (go == null || !go.activeInHierarchy) return false;
+        EventTrigger trigger = null;
+        for (Transform t = go.transform; t != null && trigger == null; t = t.parent) trigger = t.GetComponent<EventTrigger>();
+        EventTrigger.Entry[] entries = trigger?.triggers.Where(e => e.eventID == type).ToArray() ?? new EventTrigger.Entry[0];
+        var data = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { gameObject = go } };
+        foreach (EventTrigger.Entry entry in entries) Raise(() => entry.callback.Invoke(data));
+        return entries.Length > 0;
+    }
+
+    /// <summary>Runs a button's or trigger's calls; a call that throws is reported, as Unity logs it.</summary>
+    static void Raise(Action calls)
+    {
+        try { calls(); }
+        catch (Exception e) { EngineHost.Report(e); }
     }
 
     public static void Pick(string title)
@@ -113,6 +152,8 @@ public static class ConsoleHost
         if (canvas != null)
             EngineHost.Print("panels: " + string.Join(", ", canvas.transform.Cast<Transform>()
                 .Where(t => t.gameObject.activeSelf && t.childCount > 0).Select(t => t.name)));
+        EngineHost.Print("buttons: " + string.Join(", ", EngineHost.LiveObjects.Where(g => CanPress(g.GetComponent<Button>())
+            || g.activeInHierarchy && g.GetComponent<EventTrigger>() != null).Select(g => g.name)));
         foreach (GameObject go in EngineHost.LiveObjects.Where(g => g.activeInHierarchy))
         {
             string text = go.GetComponent<TextMeshProUGUI>()?.text ?? go.GetComponent<UnityEngine.UI.Text>()?.text;

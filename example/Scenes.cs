@@ -3,6 +3,7 @@ using System.IO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -63,6 +64,20 @@ public static class Scenes
         go.AddComponent<Button>();
         go.AddComponent<Animator>();
         return go;
+    }
+
+    /// <summary>Wires a button's OnClick to the calls that the editor gives it, in that order.</summary>
+    public static void OnClick(GameObject button, params UnityAction[] calls)
+    {
+        foreach (UnityAction call in calls) button.GetComponent<Button>().onClick.AddListener(call);
+    }
+
+    /// <summary>Adds an EventTrigger entry that passes one pointer event on to a call, as the editor does.</summary>
+    public static void On(GameObject go, EventTriggerType type, UnityAction<BaseEventData> call)
+    {
+        var entry = new EventTrigger.Entry { eventID = type };
+        entry.callback.AddListener(call);
+        With<EventTrigger>(go).triggers.Add(entry);
     }
 
     public static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
@@ -261,6 +276,7 @@ public static class Scenes
         GameObject openCloseButton = Button("HowToButton", menu.transform);
         Animator adFlyin = Panel("AdFlyinPanel", menu.transform, true);
         Text("AdFlyinEarnings", adFlyin.transform, "0");
+        GameObject adFlyinButton = Button("AdFlyinButton", adFlyin.transform);
 
         Animator game = Panel("GamePanel", ui, false);
         GameObject scoreMoney = Text("RoundBits", game.transform, "0");
@@ -281,21 +297,27 @@ public static class Scenes
         GameObject watchAd = Button("WatchAdButton", summary.transform);
         GameObject retry = Button("RetryButton", summary.transform);
         GameObject shareButton = Button("ShareButton", summary.transform);
+        GameObject menuButton = Button("MenuButton", summary.transform);
 
         Animator continuePanel = Panel("ContinuePanel", ui, false);
         GameObject progressBar = UI("ContinueProgress", continuePanel.transform);
         progressBar.AddComponent<Image>();
         GameObject countdownText = Text("ContinueCountdown", continuePanel.transform, "5");
-        Button("ContinueButton", continuePanel.transform);
+        GameObject continueButton = Button("ContinueButton", continuePanel.transform);
 
         Animator howTo = Panel("HowToPopup", ui, false);
         Text("HowToText", howTo.transform, "Swipe up, right, down or left (w d s a) to catch the rising platforms. Avoid the traps.");
+        GameObject howToPlayButton = Button("HowToPlayButton", howTo.transform);
 
         GameObject collection = UI("CollectionPanel", ui, false);
-        GameObject viewport = UI("Viewport", collection.transform);
-        GameObject content = UI("Content", viewport.transform);
+        GameObject scrollView = UI("ScrollView", collection.transform);
+        GameObject content = UI("Content", scrollView.transform);
         content.AddComponent<HorizontalLayoutGroup>().spacing = 425f;
-        GameObject center = UI("Center", viewport.transform);
+        scrollView.AddComponent<ScrollRect>().content = (RectTransform)content.transform;
+        GameObject center = UI("Center", scrollView.transform);
+        GameObject scrollLeft = UI("ScrollLeftButton", collection.transform);
+        GameObject scrollRight = UI("ScrollRightButton", collection.transform);
+        GameObject collectionClose = Button("CollectionCloseButton", collection.transform);
         GameObject scrollbar = UI("HorizontalScrollbar", collection.transform);
         scrollbar.AddComponent<Scrollbar>();
         scrollbar.AddComponent<CanvasGroup>();
@@ -323,8 +345,14 @@ public static class Scenes
         GameObject shopCurrency = Text("ShopCurrency", shop.transform, "0");
         Text ownedProducts = UI("OwnedProducts", shop.transform).AddComponent<Text>();
         Text selectedProduct = UI("SelectedProduct", shop.transform).AddComponent<Text>();
+        GameObject restoreButton = Button("RestoreButton", shop.transform);
+        GameObject productsButton = Button("ProductsButton", shop.transform);
+        GameObject buyButton = Button("BuyButton", shop.transform);
+        GameObject receiptButton = Button("ReceiptButton", shop.transform);
+        GameObject shopClose = Button("ShopCloseButton", shop.transform);
         GameObject receiptViewer = UI("ReceiptViewer", ui, false);
         UI("ReceiptText", receiptViewer.transform).AddComponent<Text>();
+        GameObject receiptClose = Button("ReceiptCloseButton", receiptViewer.transform);
         GameObject modal = UI("ModalWindow", ui);
         modal.AddComponent<Animator>();
         modal.AddComponent<BringToFront>();
@@ -334,6 +362,9 @@ public static class Scenes
         GameObject[] guideToggle = { Button("GuidesHidden", options.transform), Button("GuidesShown", options.transform) };
         string[] toggleLabels = { "Sound muted", "Sound on", "Guides hidden", "Guides shown" };
         for (int i = 0; i < 4; i++) Text("OptionLabel", (i < 2 ? muteToggle[i] : guideToggle[i - 2]).transform, toggleLabels[i]);
+        GameObject optionsClose = Button("OptionsCloseButton", options.transform);
+        string[] linkNames = { "RateUsButton", "FacebookButton", "TwitterButton", "PrivacyPolicyButton", "SupportEmailButton", "ShareTextButton", "ShareLinkButton", "ShareScreenButton" };
+        GameObject[] links = Array.ConvertAll(linkNames, n => Button(n, options.transform));
 
         // The Command object: every script that the others get from it, in this order.
         GameObject command = Obj("Command");
@@ -453,6 +484,55 @@ public static class Scenes
         var trailer = command.AddComponent<BallTrailer>();
         trailer.Ball = ball.transform;
         trailer.EdgyParent = edges;
+
+        // The calls that the editor wires to the buttons and the pointer areas.
+        var screens = screenManager.GetComponent<ScreenManager>();
+        var popups = command.GetComponent<OpenClosePanel>();
+        var share = utility.GetComponent<MobileShareNative>();
+        UnityAction[] play = { audioManager.OnPlay, mix.InGame, ads.HideBannerAd, ads.ShowInterstitialAdInterval, () => screens.OpenPanel(game), gm.ResetGame };
+        OnClick(playButton, play);
+        OnClick(retry, play);
+        OnClick(howToPlayButton, audioManager.OnPlay, mix.InGame, () => popups.OpenClosePopup(howTo), gm.ResetGame, () => screens.OpenPanel(game));
+        OnClick(openCloseButton, audioManager.OnHelp, () => popups.OpenClosePopup(howTo));
+        OnClick(collectionButton, audioManager.OnClick, mix.LowpassOn, () => scroll.hideShowUI(true));
+        OnClick(shopButton, audioManager.OnClick, mix.LowpassOn, () => popups.OpenClosePopup(shop.GetComponent<Animator>()), () => shopScript.show(true));
+        OnClick(optionsButton, audioManager.OnClick, mix.LowpassOn, () => popups.OpenClosePopup(options.GetComponent<Animator>()), () => optionsScript.showHide(true));
+        OnClick(adFlyinButton, audioManager.OnConfirm, ads.ShowRewardedAdOutOfGame);
+
+        OnClick(continueButton, audioManager.OnConfirm, ads.ShowRewardedAdInGame, countdown.ResetBool, () => screens.OpenPanel(game));
+        OnClick(watchAd, audioManager.OnConfirm, ads.ShowRewardedAdOutOfGame);
+        OnClick(doubler, audioManager.OnConfirm, shopScript.PurchaseDoubler);
+        OnClick(shareButton, audioManager.OnClick, share.ShareScreenshot, gm.ShareClicked);
+        OnClick(menuButton, audioManager.OnBack, () => popups.JustClosePopup(summary), ads.ShowBannerAd, mainMenu.resetMainMenuCube);
+
+        On(scrollView, EventTriggerType.PointerClick, scroll.OnPointerClick);
+        On(scrollView, EventTriggerType.BeginDrag, data => scroll.StartDrag());
+        On(scrollView, EventTriggerType.EndDrag, data => scroll.EndDrag());
+        On(scrollLeft, EventTriggerType.PointerDown, data => { sounds.PlaySound1(); scroll.scrollButtonDown(-1); });
+        On(scrollRight, EventTriggerType.PointerDown, data => { sounds.PlaySound2(); scroll.scrollButtonDown(1); });
+        foreach (GameObject scrollButton in new[] { scrollLeft, scrollRight }) On(scrollButton, EventTriggerType.PointerUp, data => scroll.scrollButtonUp());
+        OnClick(selectButton, audioManager.OnConfirm, scroll.chooseSelectedSkin, mix.LowpassOff, mainMenu.resetMainMenuCube);
+        OnClick(collectionClose, audioManager.OnBack, () => scroll.hideShowUI(false), mix.LowpassOff, mainMenu.resetMainMenuCube);
+
+        OnClick(bittyButton, audioManager.OnConfirm, shopScript.PurchaseBittyBank);
+        OnClick(doublerButton, audioManager.OnConfirm, shopScript.PurchaseDoubler);
+        OnClick(removeAdsButton, audioManager.OnConfirm, shopScript.PurchaseRemoveAds);
+        OnClick(rewardedButton, audioManager.OnConfirm, ads.ShowRewardedAdOutOfGame);
+        OnClick(restoreButton, audioManager.OnClick, iap.RestorePurchases);
+        OnClick(productsButton, audioManager.OnClick, iap.SelectProduct);
+        OnClick(buyButton, audioManager.OnConfirm, iap.Purchase);
+        OnClick(receiptButton, audioManager.OnClick, iap.ViewReceipt);
+        OnClick(receiptClose, audioManager.OnBack, iap.HideReceiptViewer);
+        OnClick(shopClose, audioManager.OnBack, () => shopScript.show(false), () => popups.OpenClosePopup(shop.GetComponent<Animator>()), mix.LowpassOff);
+
+        var playerData = command.GetComponent<PlayerData>();
+        OnClick(muteToggle[1], audioManager.OnToggle, playerData.toggleMute, audioManager.MuteAudio, () => optionsScript.showHide(true));
+        OnClick(muteToggle[0], playerData.toggleMute, audioManager.UnmuteAudio, audioManager.OnToggle, () => optionsScript.showHide(true));
+        foreach (GameObject toggle in guideToggle) OnClick(toggle, audioManager.OnToggle, playerData.toggleGuides, () => optionsScript.showHide(true));
+        OnClick(optionsClose, audioManager.OnBack, () => optionsScript.showHide(false), () => popups.OpenClosePopup(options.GetComponent<Animator>()), mix.LowpassOff);
+        UnityAction[] linkCalls = { utility.GetComponent<RateUs>().RequestRating, utility.GetComponent<FacebookLike>().OpenFacebookPage, utility.GetComponent<TwitterFollow>().GoToTwitter,
+            utility.GetComponent<PrivacyPolicy>().GoToPrivacyPolicy, utility.GetComponent<SupportEmail>().SendSupportEmail, share.ShareText, share.ShareURL, share.OneStepSharing };
+        for (int i = 0; i < links.Length; i++) OnClick(links[i], audioManager.OnClick, linkCalls[i]);
     }
 
     // ---- scene 2: the pillar prototype ----

@@ -487,7 +487,7 @@ public class GameManager : MonoBehaviour {
 
     public void ResetGame()
     {
-        ResetGame(false);
+        ResetGame(playerData.playerState.showGuides);
     }
 
 	public void ResetGame(bool showGuides)

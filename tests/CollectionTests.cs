@@ -6,8 +6,6 @@ using Type = RequiredAchievement.ACHIEVEMENT_TYPE;
 
 public class CollectionTests
 {
-    const string Scroll = "click Command ScrollRectControl ";
-
     static Color[] Background() => GameObject.Find("Background").GetComponent<MeshFilter>().sharedMesh.colors;
     static string LastLine(string start) => EngineHost.Output.Last(l => l.StartsWith("  " + start + ": "));
 
@@ -15,20 +13,20 @@ public class CollectionTests
     public void TappingTheSelectedCubeBuysItWithBitsAndTheChosenSkinIsTheMenuCubesNextRun()
     {
         string dataPath = Game.Start();
-        Game.Run(Scroll + "hideShowUI true\n" + Scroll + "scrollButtonDown 1\nwait 1.2\n" + Scroll + "scrollButtonUp\nwait 1\nshow");
+        Game.Run("click CollectionButton\nhold ScrollRightButton 1.2\nwait 1\nshow");
         Assert.Equal("  SkinName: Candy", LastLine("SkinName"));
         Assert.Equal("  TxtCost: 50", LastLine("TxtCost"));
 
-        Game.Run(Scroll + "OnPointerClick HitArea:3");
+        Game.Run("click HitArea:3");
         Assert.Contains("Sound: CantAfford", EngineHost.Output);
         Assert.True(GameObject.Find("NotEnoughBits").GetComponent<Animator>().GetBool("activated"));
         PlayerData data = Game.Get<PlayerData>();
         data.updateCurrency(60);
-        Game.Run(Scroll + "OnPointerClick HitArea:3\nwait 0.5\nshow");
+        Game.Run("click HitArea:3\nwait 0.5\nshow");
         Assert.Contains("Sound: CubePurchased", EngineHost.Output);
         Assert.True(((Texture2D)GUI.Drawn.Single().texture).GetPixel(0, 0).a > 0.9f);
         Assert.Equal("  SkinsOwned: 4/6", LastLine("SkinsOwned"));
-        Game.Run(Scroll + "chooseSelectedSkin");
+        Game.Run("click SelectCubeButton");
 
         Game.Start(dataPath);
         data = Game.Get<PlayerData>();
@@ -42,22 +40,20 @@ public class CollectionTests
     public void DraggingSelectsTheNearestCubeShowsItsRequirementAndReopeningReturnsToTheChosenSkin()
     {
         Game.Start();
-        ScrollRectControl scroll = Game.Get<ScrollRectControl>();
-        void Drag(float x) { scroll.StartDrag(); scroll.m_Content.anchoredPosition = new Vector2(x, 0f); Game.Run("wait 0.3"); scroll.EndDrag(); Game.Run("wait 1\nshow"); }
-        Game.Run(Scroll + "hideShowUI true\nwait 0.5");
-
-        Drag(-4 * 425 + 150);
+        Game.Run("click CollectionButton\nwait 0.5\ndrag ScrollView -1550\nwait 1\nshow");
         Assert.Equal("  SkinName: Gold", LastLine("SkinName"));
         Assert.StartsWith("  SkinRequirement: Earn 100 bits overall  / 0 / 100", LastLine("SkinRequirement"));
         Assert.Equal(Color.red, Background()[0]);
-        Game.Run(Scroll + "OnPointerClick HitArea:4");
+        Game.Run("click HitArea:4\nclick SelectCubeButton");
         Assert.DoesNotContain("Sound: CantAfford", EngineHost.Output);
+        Assert.Contains("SelectCubeButton can't be pressed now.", EngineHost.Output);
+        Assert.Equal(0, Game.Get<PlayerData>().playerState.SkinSelected);
 
-        Drag(-5 * 425 - 100);
+        Game.Run("drag ScrollView -525\nwait 1\nshow");
         Assert.Equal("  SkinName: Phantom", LastLine("SkinName"));
         Assert.StartsWith("  SkinRequirement: ???", LastLine("SkinRequirement"));
 
-        Game.Run(Scroll + "hideShowUI false\n" + Scroll + "hideShowUI true\nwait 0.5\nshow");
+        Game.Run("click CollectionCloseButton\nclick CollectionButton\nwait 0.5\nshow");
         Assert.Equal("  SkinName: Classic", LastLine("SkinName"));
         Assert.Equal(Game.Get<SkinManager>().getSkinById(0).startColour, Background()[0]);
     }

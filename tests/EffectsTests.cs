@@ -14,7 +14,7 @@ public class EffectsTests
     static void StartRound()
     {
         Game.Start();
-        Game.Run("click Command GameManager ResetGame\nclick Command OpenClosePanel OpenClosePopup HowToPopup\nclick Command GameManager ResetGame\nclick ScreenManager ScreenManager OpenPanel GamePanel");
+        Game.Run(Game.FirstPlay);
     }
 
     static void Build(Action build)
@@ -100,12 +100,12 @@ public class EffectsTests
         Game.Start();
         GameObject popup = ConsoleHost.Find("HowToPopup"), modal = ConsoleHost.Find("ModalWindow");
         Transform Front() => popup.transform.parent.GetChild(popup.transform.parent.childCount - 1);
-        Game.Run("click Command OpenClosePanel OpenClosePopup HowToPopup");
+        Game.Run("click PlayButton");
         Assert.True(popup.activeSelf && popup.GetComponent<Animator>().GetBool("Open"));
         Assert.Same(popup.transform, Front());
-        Game.Run("click Command UIManager showHideModal true");
+        Game.Run("click ShopButton\nclick BittyBankButton");
         Assert.Same(modal.transform, Front());
-        Game.Run("click Command OpenClosePanel OpenClosePopup HowToPopup\nwait 0.05");
+        Game.Run("click HowToPlayButton\nwait 0.05");
         Assert.True(popup.activeSelf);
         Assert.False(popup.GetComponent<Animator>().GetBool("Open"));
         Game.Run("wait 0.1");
@@ -125,7 +125,7 @@ public class EffectsTests
         Assert.False(used.activeSelf, "a trap handed out comes back");
         Assert.Equal(pool, Traps());
         Player.Play(() => Game.Get<GameManager>().AnimatorToOpen.gameObject.activeSelf, catching: false);
-        Game.Run("click Command GameManager ResetGame");
+        Game.Run("click RetryButton");
         Assert.All(pool, t => Assert.True(t == null));
         Assert.Equal(new bool[10], Traps().Select(t => t.activeSelf));
 

@@ -11,7 +11,7 @@ public class ProgressTests
     public void ARoundPlayedIsCountedAndSavedForTheNextStart()
     {
         string dataPath = Game.Start();
-        Game.Run("click Command GameManager ResetGame\nclick Command OpenClosePanel OpenClosePopup HowToPopup\nclick Command GameManager ResetGame\nclick ScreenManager ScreenManager OpenPanel GamePanel");
+        Game.Run(Game.FirstPlay);
         PlayerState state = Game.Get<PlayerData>().playerState;
         Player.Play(() => state.NumberOfPlayThroughs > 0, 30, catching: false);
 
@@ -100,20 +100,22 @@ public class ProgressTests
         Assert.Equal(1f, cube.transform.position.y);
         Assert.True(adFlyin.GetBool("Enable"));
 
+        Game.Run(Game.FirstPlay);
+        Player.Play(() => ConsoleHost.Find("SummaryPanel").activeSelf, catching: false);
         PlayerData data = Game.Get<PlayerData>();
         data.playerState.Highscore = 7;
         data.addToPiggybank(12, false);
         data.updateCurrency(120);
         for (int i = 0; i < 6; i++) data.seenNewSkin(i);
         for (int i = 0; i < 3; i++) data.watchedAd();
-        Game.Run("click Command MainMenuController resetMainMenuCube\nwait 1\nshow");
+        Game.Run("click MenuButton\nwait 1\nshow");
         Assert.Contains("  PiggybankFlyUpText: +12", EngineHost.Output);
         Assert.Contains("  BestScore: BEST 7", EngineHost.Output);
         Assert.Contains("  Currency: 0", EngineHost.Output);
         Assert.False(adFlyin.GetBool("Enable"));
         Assert.True(collection.GetBool("Normal") && !collection.GetBool("Pulse"));
 
-        Game.Run("wait 3\nshow\nclick Command MainMenuController resetMainMenuCube");
+        Game.Run("wait 3\nshow\nclick CollectionButton\nclick CollectionCloseButton");
         Assert.Contains("  Currency: 120", EngineHost.Output);
         Assert.Contains("Sound: Rollup", EngineHost.Output);
         Assert.False(Game.Get<MainMenuController>().PiggybankFlyUp.activeSelf);

@@ -33,7 +33,7 @@ public class RoundRulesTests
     {
         Game.Start();
         Game.Get<PlayerData>().playerState.SkinSelected = 2;
-        Game.Run("click Command GameManager ResetGame\nclick Command GameManager ResetGame\nclick Command GameManager ResetGame");
+        Game.Run(Game.FirstPlay + "\nclick PlayButton");
         StripSpawner spawner = Game.Get<StripSpawner>();
         SkinDefinition.SkinData skin = Game.Get<SkinManager>().getSkinById(2);
         Assert.True(skin.randomColourOrder);
@@ -70,7 +70,7 @@ public class RoundRulesTests
         GameManager gm = Game.Get<GameManager>();
         StripSpawner spawner = Game.Get<StripSpawner>();
         CubeManager stack = gm.PlayerStrip.GetComponent<CubeManager>();
-        Game.Run("click Command GameManager ResetGame\nclick Command GameManager ResetGame");
+        Game.Run(Game.FirstPlay);
         Player.Play(() => gm.LayersAcquired == 3);
         GameObject[] caught = stack.Layer.Take(4).ToArray();
 
@@ -97,7 +97,7 @@ public class RoundRulesTests
         GameManager gm = Game.Get<GameManager>();
         StripSpawner spawner = Game.Get<StripSpawner>();
         SkinDefinition.SkinData skin = Game.Get<SkinManager>().getSkinById(0);
-        Game.Run("click Command GameManager ResetGame\nclick Command GameManager ResetGame");
+        Game.Run(Game.FirstPlay);
         spawner.SpawnTimer = 1000f;
 
         // Forty units a frame: from its start it would jump over the three-unit height band of the catch.

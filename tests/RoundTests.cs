@@ -11,13 +11,13 @@ public class RoundTests
     static string Text(string name) => ConsoleHost.Find(name).GetComponent<TextMeshProUGUI>().text;
     static bool Open(string panel) => ConsoleHost.Find(panel).activeSelf && ConsoleHost.Find(panel).GetComponent<Animator>().GetBool("Open");
 
-    /// <summary>The start as the saved state of a player past the guides holds it.</summary>
-    static GameManager StartPastTheGuides()
+    /// <summary>Plays from the start as the saved state of a player past the guides holds it, with the guides option given.</summary>
+    static GameManager StartPastTheGuides(bool guidesOption = false)
     {
         Game.Start();
-        Game.Get<PlayerData>().playerState.lifetimeCurrencyEarned = 3;
-        Game.Get<PlayerData>().playerState.NumberOfPlayThroughs = 1;
-        Game.Run("click Command GameManager ResetGame");
+        PlayerState state = Game.Get<PlayerData>().playerState;
+        (state.lifetimeCurrencyEarned, state.NumberOfPlayThroughs, state.showGuides) = (3, 1, guidesOption);
+        Game.Run("click PlayButton");
         return Game.Get<GameManager>();
     }
 
@@ -26,11 +26,12 @@ public class RoundTests
     {
         Game.Start();
         GameManager gm = Game.Get<GameManager>();
-        Game.Run("click Command GameManager ResetGame");
+        Game.Run("click PlayButton");
         Assert.True(Open("HowToPopup"));
         Assert.False(gm.GameRunning);
 
-        Game.Run("click Command GameManager ResetGame");
+        Game.Run("click HowToPlayButton");
+        Assert.False(Open("HowToPopup"));
         Assert.True(gm.GameRunning);
         Player.Play(() => gm.LayersAcquired == 3);
         Game.Run("wait 0.1");
@@ -47,7 +48,7 @@ public class RoundTests
     {
         Game.Start();
         GameManager gm = Game.Get<GameManager>();
-        Game.Run("click Command GameManager ResetGame\nclick Command GameManager ResetGame");
+        Game.Run(Game.FirstPlay);
         Player.Play(() => gm.MoneyEarned == 1);
         CubeManager stack = gm.PlayerStrip.GetComponent<CubeManager>();
         Assert.Equal(8, gm.LayersAcquired);
@@ -76,7 +77,7 @@ public class RoundTests
     {
         string dataPath = Game.Start();
         GameManager gm = Game.Get<GameManager>();
-        Game.Run("click Command GameManager ResetGame\nclick Command GameManager ResetGame");
+        Game.Run(Game.FirstPlay);
         Player.Play(() => gm.MoneyEarned == 1);
         RawImage screenshot = ConsoleHost.Find("SummaryScreenshot").GetComponent<RawImage>();
         Player.Play(() => !gm.GameRunning, 30, catching: false);
@@ -109,7 +110,8 @@ public class RoundTests
         Assert.Equal("4", Text("ContinueCountdown"));
         Assert.Empty(Social.Active.Scores);
 
-        Game.Run("click Command AdvertisementManager ShowRewardedAdInGame\nclick Command RadialProgBar ResetBool");
+        Game.Run("click ContinueButton");
+        Assert.True(Open("GamePanel"));
         Assert.Contains(EngineHost.Output, l => l.StartsWith("Ad: rewarded") && l.EndsWith("shown"));
         Assert.True(gm.GameRunning);
         Assert.False(Game.Get<RadialProgBar>().CountDown);
@@ -121,6 +123,27 @@ public class RoundTests
         Game.Run("wait 4");
         Assert.True(Open("SummaryPanel"));
         Assert.Contains(("CgkI_platform_score", 1L), Social.Active.Scores);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void TheGuidesOptionSavedOnShowsTheGuidesAtTheirSlowerPaceAndAMissEndsTheRoundWithoutAContinue()
+    {
+        GameManager gm = StartPastTheGuides(guidesOption: true);
+        StripSpawner spawner = Game.Get<StripSpawner>();
+        Assert.True(gm.showGuides);
+        Assert.InRange(spawner.AdjustedTimer, 3.4f, 3.5f); // 2.5 without the guides
+        Player.Play(() => spawner.StripsSpawned.Count > 0 && !spawner.StripsSpawned[0].GetComponent<Strip>().Charging, 5, catching: false);
+        Transform strip = spawner.StripsSpawned[0].transform;
+        float height = strip.position.y;
+        Game.Run("wait 0.5");
+        Assert.InRange(strip.position.y - height, 5.9f, 6.6f); // 12 units a second, not the 22 without the guides
+        Assert.Contains(spawner.Guides, g => g.activeSelf);
+
+        Player.Play(() => !gm.GameRunning, 30, catching: false);
+        Game.Run("wait 4");
+        Assert.False(ConsoleHost.Find("ContinuePanel").activeSelf);
+        Assert.True(Open("SummaryPanel"));
         Assert.Empty(EngineHost.Exceptions);
     }
 

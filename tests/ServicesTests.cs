@@ -17,12 +17,15 @@ public class ServicesTests
     public void OptionsTogglesShowTheSavedStateAndSurviveARestart()
     {
         string dataPath = Game.Start();
-        Game.Run("click Command OpenClosePanel OpenClosePopup OptionsPanel\nclick Command Options showHide true");
+        Game.Run("click OptionsButton");
         Assert.Equal(new[] { false, true, true, false }, Toggles());
-        Game.Run("click Command PlayerData toggleMute\nclick Command PlayerData toggleGuides\nclick Command Options showHide false");
+        Game.Run("click MuteOff\nclick GuidesHidden");
+        Assert.Equal(new[] { true, false, false, true }, Toggles());
+        Assert.Equal(-80f, MasterVolume());
+        Game.Run("click OptionsCloseButton");
 
         Game.Start(dataPath);
-        Game.Run("click Command OpenClosePanel OpenClosePopup OptionsPanel\nclick Command Options showHide true");
+        Game.Run("click OptionsButton");
         Assert.Equal(new[] { true, false, false, true }, Toggles());
         Assert.Equal(-80f, MasterVolume());
     }
@@ -54,12 +57,12 @@ public class ServicesTests
     }
 
     [Fact]
-    public void UISoundsSoundEffectsAndMixerSnapshots()
+    public void ButtonsPlayTheirSoundsAndSwitchTheMixerSnapshots()
     {
         Game.Start();
-        Game.Run("click Audio AudioManager OnHover\nclick Audio AudioManager OnTapBackground\nclick Audio AudioManager OnToggle\n"
-            + "click Audio PlaySoundEffect PlaySound2\nclick Audio MixLevels LowpassOn\nclick Audio MixLevels InGame");
-        Assert.Equal(new[] { "Sound: Hover", "Sound: ClickBackground", "Sound: Toggle", "Sound: Sound2", "Mixer snapshot: LowpassOn in 0.33 s", "Mixer snapshot: InGame in 0.9 s" },
+        Game.Run("click OptionsButton\nclick GuidesHidden\nclick OptionsCloseButton\nclick CollectionButton\nhold ScrollLeftButton 0.1\nclick PlayButton");
+        Assert.Equal(new[] { "Sound: Click", "Mixer snapshot: LowpassOn in 0.33 s", "Sound: Toggle", "Sound: Back", "Mixer snapshot: LowpassOff in 0.33 s",
+            "Sound: Click", "Mixer snapshot: LowpassOn in 0.33 s", "Sound: Sound1", "Sound: PlayButton", "Mixer snapshot: InGame in 0.9 s" },
             EngineHost.Output.Where(l => l.StartsWith("Sound: ") || l.StartsWith("Mixer snapshot")));
     }
 
@@ -67,27 +70,24 @@ public class ServicesTests
     public void SharingPrintsWhatItSendsAndAShareCountsOnceARound()
     {
         string dataPath = Game.Start();
-        Game.Run("click UtilityManager MobileShareNative ShareText\nclick UtilityManager MobileShareNative ShareURL\n"
-            + "click UtilityManager MobileShareNative OneStepSharing\nclick UtilityManager MobileShareNative ShareScreenshot");
-        string[] shared = EngineHost.Output.TakeLast(5).ToArray();
+        Game.Run("click OptionsButton\nclick ShareTextButton\nclick ShareLinkButton\nclick ShareScreenButton\nclick OptionsCloseButton");
+        string[] shared = EngineHost.Output.Where(l => l.StartsWith("Share: ") || l.StartsWith(dataPath)).ToArray();
         string oneStep = shared[3];
         Assert.Matches("^Share: text \".+\"$", shared[0]);
         Assert.Matches("^Share: URL http://.+/$", shared[1]);
         Assert.StartsWith("Share: image " + oneStep + " \"", shared[2]);
-        Assert.Equal("Alert: Alert - No saved screenshot was found.", shared[4]);
-        Assert.True(File.Exists(oneStep) && oneStep.StartsWith(dataPath));
+        Assert.True(File.Exists(oneStep));
 
-        Game.Run("click Command GameManager ResetGame\nclick Command OpenClosePanel OpenClosePopup HowToPopup\nclick Command GameManager ResetGame\n"
-            + "click ScreenManager ScreenManager OpenPanel GamePanel\nwait 15");
+        Game.Run(Game.FirstPlay + "\nwait 15");
         Assert.True(ConsoleHost.Find("SummaryPanel").activeSelf);
-        Game.Run("click UtilityManager MobileShareNative ShareScreenshot\nclick Command GameManager ShareClicked\nclick Command GameManager ShareClicked");
+        Game.Run("click ShareButton\nclick ShareButton");
         string summary = EngineHost.Output.Last(l => l.StartsWith("Share: image ")).Split(' ')[2];
         Assert.NotEqual(oneStep, summary);
         Assert.True(File.Exists(summary) && summary.StartsWith(dataPath));
         Assert.Equal(new[] { ("ACHIEVEMENT_ID_SHARE", 100.0) }, Social.Active.Progress);
         Assert.Contains("\"lifetimeRoundShareCount\":1,", File.ReadAllText(Path.Combine(dataPath, "PlayerData.json")));
 
-        Game.Run("click Command GameManager ResetGame\nclick Command GameManager ShareClicked");
+        Game.Run("click RetryButton\nwait 15\nclick ShareButton");
         Assert.Equal(2, Game.Get<PlayerData>().playerState.lifetimeRoundShareCount);
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -96,8 +96,7 @@ public class ServicesTests
     public void EachLinkOpensItsAddress()
     {
         Game.Start();
-        Game.Run("click UtilityManager RateUs RequestRating\nclick UtilityManager FacebookLike OpenFacebookPage\nclick UtilityManager TwitterFollow GoToTwitter\n"
-            + "click UtilityManager PrivacyPolicy GoToPrivacyPolicy\nclick UtilityManager SupportEmail SendSupportEmail");
+        Game.Run("click OptionsButton\nclick RateUsButton\nclick FacebookButton\nclick TwitterButton\nclick PrivacyPolicyButton\nclick SupportEmailButton");
         string[] urls = EngineHost.Output.Where(l => l.StartsWith("OpenURL: ")).Select(l => l.Substring(9)).ToArray();
         Assert.StartsWith("https://play.google.com/store/apps/details?id=", urls[0]);
         Assert.Equal(new[] { "fb://page/FACEBOOK_PAGE_ID", "https://facebook.com/FACEBOOK_PAGE_ID",

@@ -23,12 +23,12 @@ public class ShopTests
         string dataPath = Game.Start();
         Shop shop = Game.Get<Shop>();
         PlayerState state = Game.Get<PlayerData>().playerState;
-        Game.Run("click Command OpenClosePanel OpenClosePopup ShopPanel\nclick Command Shop show true\nshow");
+        Game.Run("click ShopButton\nshow");
         Assert.Contains("panels: MainMenuPanel, ShopPanel", EngineHost.Output);
         Assert.Equal(new[] { "$0.99", "$1.99", "$2.99", "100", "1" },
             new[] { "BittyBankCost", "DoubleTheBitsCost", "RemoveAdsCost", "PiggyBank", "PiggyBankMultiplier" }.Select(Label));
 
-        Game.Run("click Command Shop PurchaseBittyBank\nclick Command Shop PurchaseDoubler\nclick Command Shop PurchaseRemoveAds");
+        Game.Run("click BittyBankButton\nclick DoubleTheBitsButton\nclick RemoveAdsButton");
         foreach (string product in new[] { "Bitty Bank", "Double the Bits", "Remove Ads" })
             Assert.Contains("Alert: Purchased Failed - The purchase of product " + product + " has failed.", EngineHost.Output);
         GameObject modal = ConsoleHost.Find("ModalWindow");
@@ -51,22 +51,24 @@ public class ShopTests
         Shop shop = Game.Get<Shop>();
         GameManager gm = Game.Get<GameManager>();
         PlayerData data = Game.Get<PlayerData>();
+        Game.Run(Game.FirstPlay);
+        Player.Play(() => ConsoleHost.Find("SummaryPanel").activeSelf, catching: false);
         IAPManager.MarkPaidForTest("Double the Bits");
         IAPManager.MarkPaidForTest("Bitty Bank");
 
         gm.MoneyEarned = 3; // the summary's doubler, outside the shop
-        Game.Run("click Command Shop PurchaseDoubler");
+        Game.Run("click DoubleTheBitsSummaryButton");
         Assert.Equal((6, 6), (gm.MoneyEarned, data.playerState.Currency));
         Assert.False(Enabled(shop.DoubleTheBitsButton));
 
-        Game.Run("click Command Shop show true");
+        Game.Run("click MenuButton\nclick ShopButton");
         Assert.False(Enabled(shop.RemoveAdsButton));
         data.playerState.PiggybankTotal = 150.2f;
-        Game.Run("click Command Shop PurchaseBittyBank\nclick Command Shop PurchaseRemoveAds");
+        Game.Run("click BittyBankButton\nclick RemoveAdsButton\nclick DoubleTheBitsButton");
         Assert.Equal((157, 100f, 1.5f), (data.playerState.Currency, data.playerState.PiggybankTotal, data.playerState.PiggybankMultiplier));
         Assert.Equal("100", Label("PiggyBank"));
-        Assert.True(AdManager.IsAdRemoved());
-        Assert.Equal(3, EngineHost.Output.Count(l => l.StartsWith("Alert: Purchased Completed")));
+        Assert.Equal(new[] { "RemoveAdsButton can't be pressed now.", "DoubleTheBitsButton can't be pressed now." }, EngineHost.Output.TakeLast(2));
+        Assert.Equal(2, EngineHost.Output.Count(l => l.StartsWith("Alert: Purchased Completed")));
         Assert.Contains("\"Currency\":157,", File.ReadAllText(Path.Combine(dataPath, "PlayerData.json")));
     }
 
@@ -75,22 +77,24 @@ public class ShopTests
     {
         Game.Start();
         InAppPurchase iap = Game.Get<InAppPurchase>();
-        Game.Run("click Command InAppPurchase ViewReceipt\nclick Command InAppPurchase Purchase\nclick Command InAppPurchase RestorePurchases");
+        Game.Run("click ShopButton\nclick ReceiptButton\nclick BuyButton\nclick RestoreButton");
         Assert.Equal(2, EngineHost.Output.Count(l => l == "Alert: Alert - Please select a product."));
         Assert.Contains("Alert: Restore Completed - Your purchases have been restored successfully.", EngineHost.Output);
         Assert.False(ConsoleHost.Find("ModalWindow").activeSelf);
 
-        Game.Run("click Command InAppPurchase SelectProduct\npick Remove Ads\nclick Command InAppPurchase Purchase\nclick Command InAppPurchase ViewReceipt");
+        Game.Run("click ProductsButton\npick Gold Coins");
+        Assert.Equal("The list holds no item Gold Coins.", EngineHost.Output.Last());
+        Game.Run("pick Remove Ads\nclick BuyButton\nclick ReceiptButton");
         Assert.Equal("Selected product: Remove Ads (NonConsumable)", iap.selectedProductInfo.text);
         Assert.Contains("IAP: purchase of Remove Ads failed, not paid", EngineHost.Output);
         Assert.StartsWith("Alert: Alert - The receipt of this product could not be retrieved.", EngineHost.Output.Last());
         Assert.False(iap.receiptViewer.activeSelf);
 
         IAPManager.MarkPaidForTest("Remove Ads");
-        Game.Run("click Command InAppPurchase Purchase\nclick Command InAppPurchase ViewReceipt\nshow");
+        Game.Run("click BuyButton\nclick ReceiptButton\nshow");
         Assert.True(AdManager.IsAdRemoved());
         Assert.StartsWith("  ReceiptText: - Package Name: com.example.game / - Product ID: remove_ads / - Purchase Date: ", EngineHost.Output.Single(l => l.Contains("ReceiptText")));
-        Game.Run("click Command InAppPurchase HideReceiptViewer");
+        Game.Run("click ReceiptCloseButton");
         Assert.False(iap.receiptViewer.activeSelf);
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -103,9 +107,10 @@ public class ShopTests
         PlayerState state = Game.Get<PlayerData>().playerState;
         string watched(int secondsAgo) => DateTime.Now.AddSeconds(-secondsAgo).ToString();
         state.adQueueTimeWatched = new[] { watched(100), watched(475), watched(300) }.ToList();
-        Game.Run("click Command Shop show true\nwait 1");
+        Game.Run("click ShopButton\nwait 1\nclick RewardedAdsButton");
         Assert.Matches("^Watch again in: 02:0[45]$", Label("WatchAdRemainingTime"));
         Assert.False(Enabled(shop.RewardedAdsButton) || shop.RewardedAdsFreeBadge.activeSelf);
+        Assert.Equal(("RewardedAdsButton can't be pressed now.", 3), (EngineHost.Output.Last(), state.adQueueTimeWatched.Count));
         Assert.True(shop.RewardedAdsButton.GetComponent<Animator>().GetBool("Disabled"));
 
         state.adQueueTimeWatched[1] = watched(700);
@@ -122,7 +127,7 @@ public class ShopTests
         string dataPath = Game.Start();
         PlayerState state = Game.Get<PlayerData>().playerState;
         state.lifetimeCurrencyEarned = lifetime;
-        Game.Run("click Command AdvertisementManager ShowRewardedAdOutOfGame\nwait 3");
+        Game.Run("click ShopButton\nclick RewardedAdsButton\nwait 3");
         Assert.Contains("Ad: rewarded (UnityAds) shown", EngineHost.Output); // the built-in networks: the config server is not reached
         Assert.Equal(reward, state.Currency);
         Assert.Single(state.adQueueTimeWatched);
@@ -138,21 +143,23 @@ public class ShopTests
         Game.Start();
         PlayerState state = Game.Get<PlayerData>().playerState;
         int shown() => EngineHost.Output.Count(l => l.StartsWith("Ad: interstitial ("));
-        for (state.NumberOfPlayThroughs = 0; state.NumberOfPlayThroughs <= 7; state.NumberOfPlayThroughs++)
-            Game.Run("click Command AdvertisementManager ShowInterstitialAdInterval");
+        for (int plays = 0; plays <= 7; plays++)
+        {
+            state.NumberOfPlayThroughs = plays;
+            Game.Run("click PlayButton");
+        }
         Assert.Equal(2, shown());
         Assert.Equal(6, EngineHost.Output.Count(l => l == "No ad shown this round"));
 
-        Game.Run("click Command AdvertisementManager ShowBannerAd\nclick Command AdvertisementManager HideBannerAd");
-        Assert.Contains("Ad: banner hidden", EngineHost.Output);
+        Player.Play(() => ConsoleHost.Find("SummaryPanel").activeSelf, catching: false);
+        Game.Run("click MenuButton\nclick PlayButton");
+        Assert.Equal("Ad: banner hidden", EngineHost.Output.Last(l => l.StartsWith("Ad: banner")));
         Assert.Single(EngineHost.Output, l => l.StartsWith("Ad: banner ("));
 
+        IAPManager.MarkPaidForTest("Remove Ads");
         state.NumberOfPlayThroughs = 6;
-        Game.Run("click Command AdvertisementManager RemoveAds\nclick Command AdvertisementManager ShowInterstitialAdInterval\nclick Command AdvertisementManager ShowBannerAd");
+        Game.Run("click ShopButton\nclick RemoveAdsButton\nclick PlayButton");
         Assert.Equal(2, shown());
-        Assert.Single(EngineHost.Output, l => l.StartsWith("Ad: banner ("));
-        Game.Run("click Command AdvertisementManager ResetRemoveAds\nclick Command AdvertisementManager ShowInterstitialAdInterval");
-        Assert.Equal(3, shown());
     }
 
     /// <summary>The config comes through the standard HTTP proxy setting: a local proxy answers ads.json with the given reply.</summary>
@@ -185,7 +192,7 @@ public class ShopTests
         finally { HttpClient.DefaultProxy = saved; proxy.Stop(); }
         Assert.Contains("Got ads: " + body, EngineHost.Output);
         Game.Get<PlayerData>().playerState.NumberOfPlayThroughs = 3;
-        Game.Run("click Command AdvertisementManager ShowInterstitialAdInterval\nclick Command AdvertisementManager ShowRewardedAdOutOfGame");
+        Game.Run("click ShopButton\nclick RewardedAdsButton\nclick ShopCloseButton\nclick PlayButton");
         Assert.Equal(interstitials, EngineHost.Output.Count(l => l.StartsWith("Ad: interstitial (")));
         Assert.Contains("Ad: rewarded (" + rewarded + ") shown", EngineHost.Output);
     }

@@ -18,6 +18,9 @@ static class Game
         return dataPath;
     }
 
+    /// <summary>A new player's first Play opens the how-to popup, whose Play starts the round.</summary>
+    public const string FirstPlay = "click PlayButton\nclick HowToPlayButton";
+
     public static T Get<T>() => GameObject.Find("Command").GetComponent<T>();
     public static void Run(string commands) { foreach (string line in commands.Split('\n')) ConsoleHost.Execute(line); }
 }

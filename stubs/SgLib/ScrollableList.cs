@@ -26,7 +26,11 @@ namespace SgLib.UI
         /// <summary>Picks the item with this title, as a tap on it does.</summary>
         public void Pick(string itemTitle)
         {
-            items.TryGetValue(itemTitle, out string subtitle);
+            if (!items.TryGetValue(itemTitle, out string subtitle))
+            {
+                Debug.Log("The list holds no item " + itemTitle + ".");
+                return;
+            }
             ItemSelected?.Invoke(this, itemTitle, subtitle);
             Destroy(gameObject);
         }

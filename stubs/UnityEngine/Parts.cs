@@ -308,7 +308,15 @@ namespace UnityEngine.Advertisements
 
 namespace UnityEngine.Events
 {
+    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddListener(UnityAction call) => listeners.Add(call);
+        public void Invoke() { foreach (UnityAction a in listeners.ToList()) a(); }
+    }
 
     [Serializable]
     public class UnityEvent<T0>

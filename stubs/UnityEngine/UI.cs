@@ -1,5 +1,7 @@
 // Stand-in for Unity's UI package (UnityEngine.UI and UnityEngine.EventSystems): plain components that hold
-// what the scripts set on them; nothing is drawn.
+// what the scripts and the scene set on them; nothing is drawn, and the host raises the buttons' and the
+// event triggers' calls.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
 
@@ -25,7 +27,11 @@ namespace UnityEngine.UI
         public bool interactable = true;
     }
 
-    public class Button : Selectable { }
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
 
     public class Slider : Selectable
     {
@@ -51,6 +57,11 @@ namespace UnityEngine.UI
         }
     }
 
+    public class ScrollRect : Behaviour
+    {
+        public RectTransform content;
+    }
+
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
@@ -68,10 +79,12 @@ namespace UnityEngine.UI
         public float aspectRatio = 1f;
     }
 
-    /// <summary>Lays its active children out in a row, spacing apart, each frame.</summary>
+    /// <summary>Lays its active children out in a row, spacing apart, when enabled and each frame.</summary>
     public class HorizontalLayoutGroup : MonoBehaviour
     {
         public float spacing;
+
+        void OnEnable() => LateUpdate();
 
         void LateUpdate()
         {
@@ -93,6 +106,22 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject;
         void OnEnable() => current = this;
         void OnDisable() { if (current == this) current = null; }
+    }
+
+    public enum EventTriggerType { PointerDown, PointerUp, PointerClick, BeginDrag, EndDrag }
+
+    /// <summary>Holds the calls that the editor wires to pointer events on its object; the host raises them.</summary>
+    public class EventTrigger : MonoBehaviour
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
     }
 
     public class BaseEventData
