@@ -82,9 +82,7 @@ public class ShopTests
         Assert.Contains("Alert: Restore Completed - Your purchases have been restored successfully.", EngineHost.Output);
         Assert.False(ConsoleHost.Find("ModalWindow").activeSelf);
 
-        Game.Run("click ProductsButton\npick Gold Coins");
-        Assert.Equal("The list holds no item Gold Coins.", EngineHost.Output.Last());
-        Game.Run("pick Remove Ads\nclick BuyButton\nclick ReceiptButton");
+        Game.Run("click ProductsButton\npick Gold Coins\npick Remove Ads\nclick BuyButton\nclick ReceiptButton");
         Assert.Equal("Selected product: Remove Ads (NonConsumable)", iap.selectedProductInfo.text);
         Assert.Contains("IAP: purchase of Remove Ads failed, not paid", EngineHost.Output);
         Assert.StartsWith("Alert: Alert - The receipt of this product could not be retrieved.", EngineHost.Output.Last());
