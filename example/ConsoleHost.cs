@@ -24,7 +24,11 @@ public static class ConsoleHost
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             if (args[i] == "--data") dataPath = args[i + 1];
-            else if (args[i] == "--scene") scene = int.Parse(args[i + 1]);
+            else if (args[i] == "--scene" && !int.TryParse(args[i + 1], out scene))
+            {
+                Console.WriteLine("Usage: dotnet run --project example [-- [--data DIR] [--scene N]]");
+                return;
+            }
         }
         Start(dataPath, scene);
         string line;
@@ -49,15 +53,16 @@ public static class ConsoleHost
         string rest = string.Join(" ", words.Skip(1));
         switch (words[0])
         {
-            case "wait": EngineHost.RunSeconds(Seconds(rest)); break;
+            case "click" or "hold" or "drag" when EngineHost.InBackground: EngineHost.Print("The game is in the background: " + words[0] + " changes nothing."); break;
+            case "wait" when Number(rest, out float seconds): EngineHost.RunSeconds(seconds); break;
             case "key": EngineHost.PressKey(rest); EngineHost.Frame(); break;
             case "click": Click(rest); EngineHost.Frame(); break;
-            case "hold" when words.Length == 3: Hold(words[1], Seconds(words[2])); break;
-            case "drag" when words.Length == 3: Drag(words[1], Seconds(words[2])); break;
+            case "hold" when words.Length == 3 && Number(words[2], out float held): Hold(words[1], held); break;
+            case "drag" when words.Length == 3 && Number(words[2], out float dx): Drag(words[1], dx); break;
             case "pick": Pick(rest); EngineHost.Frame(); break;
             case "pause": EngineHost.ApplicationPause(rest == "on"); EngineHost.Frame(); break;
             case "show": Show(); break;
-            default: EngineHost.Print("Unknown command: " + line + " (wait S, key K, click NAME, hold NAME S, drag NAME DX, pick TITLE, pause on|off, show)"); break;
+            default: EngineHost.Print("Unknown command or number: " + line + " (wait S, key K, click NAME, hold NAME S, drag NAME DX, pick TITLE, pause on|off, show)"); break;
         }
     }
 
@@ -69,11 +74,34 @@ public static class ConsoleHost
         return EngineHost.LiveObjects.Where(g => g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).Skip(index).FirstOrDefault();
     }
 
-    static float Seconds(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+    static bool Number(string text, out float value) => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 
-    static bool CanPress(Button button) => button != null && button.gameObject.activeInHierarchy && button.interactable;
+    static bool CanPress(Button button) => button != null && button.interactable && Reachable(button.gameObject);
 
-    /// <summary>Taps the object: a shown, interactable button's OnClick, else the nearest event trigger's pointer click.</summary>
+    /// <summary>
+    /// Whether a tap reaches the shown object, as Unity hands it on: no panel above it is closing (its Animator's Open
+    /// set false) or slid out (Enable set false), and no shown sibling drawn in front of it or of a panel above it
+    /// holds a full backdrop (an Image on that panel), unless that one is closing.
+    /// </summary>
+    static bool Reachable(GameObject go)
+    {
+        if (go == null || !go.activeInHierarchy) return false;
+        for (Transform t = go.transform; t.parent != null; t = t.parent)
+        {
+            if (t != go.transform && !TakesTaps(t.gameObject)) return false;
+            if (t.parent.Cast<Transform>().SkipWhile(c => c != t).Skip(1)
+                .Any(front => front.gameObject.activeSelf && TakesTaps(front.gameObject) && front.GetComponent<Image>() != null)) return false;
+        }
+        return true;
+    }
+
+    static bool TakesTaps(GameObject panel)
+    {
+        Animator anim = panel.GetComponent<Animator>();
+        return anim == null || anim.GetBool("Open") || anim.GetBool("Enable");
+    }
+
+    /// <summary>Taps the object: the OnClick of an interactable button that the tap reaches, else the nearest event trigger's pointer click.</summary>
     public static void Click(string name)
     {
         GameObject go = Find(name);
@@ -101,7 +129,7 @@ public static class ConsoleHost
     {
         GameObject go = Find(name);
         ScrollRect view = go?.GetComponent<ScrollRect>();
-        if (view == null || !go.activeInHierarchy)
+        if (view == null || !Reachable(go))
         {
             EngineHost.Print(name + " can't be dragged now.");
             return;
@@ -121,7 +149,7 @@ public static class ConsoleHost
     /// <summary>Raises the event's entries on the nearest event trigger at or above a shown object, with the object as the raycast's.</summary>
     static bool Trigger(GameObject go, EventTriggerType type)
     {
-        if (go == null || !go.activeInHierarchy) return false;
+        if (!Reachable(go)) return false;
         EventTrigger trigger = null;
         for (Transform t = go.transform; t != null && trigger == null; t = t.parent) trigger = t.GetComponent<EventTrigger>();
         EventTrigger.Entry[] entries = trigger?.triggers.Where(e => e.eventID == type).ToArray() ?? new EventTrigger.Entry[0];
@@ -153,7 +181,7 @@ public static class ConsoleHost
             EngineHost.Print("panels: " + string.Join(", ", canvas.transform.Cast<Transform>()
                 .Where(t => t.gameObject.activeSelf && t.childCount > 0).Select(t => t.name)));
         EngineHost.Print("buttons: " + string.Join(", ", EngineHost.LiveObjects.Where(g => CanPress(g.GetComponent<Button>())
-            || g.activeInHierarchy && g.GetComponent<EventTrigger>() != null).Select(g => g.name)));
+            || g.GetComponent<EventTrigger>() != null && Reachable(g)).Select(g => g.name)));
         foreach (GameObject go in EngineHost.LiveObjects.Where(g => g.activeInHierarchy))
         {
             string text = go.GetComponent<TextMeshProUGUI>()?.text ?? go.GetComponent<UnityEngine.UI.Text>()?.text;

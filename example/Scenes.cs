@@ -350,7 +350,7 @@ public static class Scenes
         GameObject buyButton = Button("BuyButton", shop.transform);
         GameObject receiptButton = Button("ReceiptButton", shop.transform);
         GameObject shopClose = Button("ShopCloseButton", shop.transform);
-        GameObject receiptViewer = UI("ReceiptViewer", ui, false);
+        GameObject receiptViewer = UI("ReceiptViewer", shop.transform, false);
         UI("ReceiptText", receiptViewer.transform).AddComponent<Text>();
         GameObject receiptClose = Button("ReceiptCloseButton", receiptViewer.transform);
         GameObject modal = UI("ModalWindow", ui);
@@ -365,6 +365,10 @@ public static class Scenes
         GameObject optionsClose = Button("OptionsCloseButton", options.transform);
         string[] linkNames = { "RateUsButton", "FacebookButton", "TwitterButton", "PrivacyPolicyButton", "SupportEmailButton", "ShareTextButton", "ShareLinkButton", "ShareScreenButton" };
         GameObject[] links = Array.ConvertAll(linkNames, n => Button(n, options.transform));
+        // The screens and popups have a full backdrop that holds the taps meant for what lies behind them; the
+        // how-to popup is a card, and the NotEnoughBits overlay only shows.
+        foreach (GameObject cover in new[] { game.gameObject, continuePanel.gameObject, summary.gameObject, collection, shop, receiptViewer, modal, options })
+            cover.AddComponent<Image>();
 
         // The Command object: every script that the others get from it, in this order.
         GameObject command = Obj("Command");

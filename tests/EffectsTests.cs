@@ -100,11 +100,11 @@ public class EffectsTests
         Game.Start();
         GameObject popup = ConsoleHost.Find("HowToPopup"), modal = ConsoleHost.Find("ModalWindow");
         Transform Front() => popup.transform.parent.GetChild(popup.transform.parent.childCount - 1);
-        Game.Run("click PlayButton");
-        Assert.True(popup.activeSelf && popup.GetComponent<Animator>().GetBool("Open"));
-        Assert.Same(popup.transform, Front());
         Game.Run("click ShopButton\nclick BittyBankButton");
         Assert.Same(modal.transform, Front());
+        Game.Run("click ShopCloseButton\nclick PlayButton");
+        Assert.True(popup.activeSelf && popup.GetComponent<Animator>().GetBool("Open"));
+        Assert.Same(popup.transform, Front());
         Game.Run("click HowToPlayButton\nwait 0.05");
         Assert.True(popup.activeSelf);
         Assert.False(popup.GetComponent<Animator>().GetBool("Open"));

@@ -60,9 +60,9 @@ public class ServicesTests
     public void ButtonsPlayTheirSoundsAndSwitchTheMixerSnapshots()
     {
         Game.Start();
-        Game.Run("click OptionsButton\nclick GuidesHidden\nclick OptionsCloseButton\nclick CollectionButton\nhold ScrollLeftButton 0.1\nclick PlayButton");
+        Game.Run("click OptionsButton\nclick GuidesHidden\nclick OptionsCloseButton\nclick CollectionButton\nhold ScrollLeftButton 0.1\nclick CollectionCloseButton\nclick PlayButton");
         Assert.Equal(new[] { "Sound: Click", "Mixer snapshot: LowpassOn in 0.33 s", "Sound: Toggle", "Sound: Back", "Mixer snapshot: LowpassOff in 0.33 s",
-            "Sound: Click", "Mixer snapshot: LowpassOn in 0.33 s", "Sound: Sound1", "Sound: PlayButton", "Mixer snapshot: InGame in 0.9 s" },
+            "Sound: Click", "Mixer snapshot: LowpassOn in 0.33 s", "Sound: Sound1", "Sound: Back", "Mixer snapshot: LowpassOff in 0.33 s", "Sound: PlayButton", "Mixer snapshot: InGame in 0.9 s" },
             EngineHost.Output.Where(l => l.StartsWith("Sound: ") || l.StartsWith("Mixer snapshot")));
     }
 

@@ -141,23 +141,26 @@ public class ShopTests
         Game.Start();
         PlayerState state = Game.Get<PlayerData>().playerState;
         int shown() => EngineHost.Output.Count(l => l.StartsWith("Ad: interstitial ("));
-        for (int plays = 0; plays <= 7; plays++)
+        void PlayAgain(int plays, string buttons)
         {
+            Player.Play(() => ConsoleHost.Find("SummaryPanel").activeSelf, catching: false);
             state.NumberOfPlayThroughs = plays;
-            Game.Run("click PlayButton");
+            Game.Run(buttons);
         }
-        Assert.Equal(2, shown());
-        Assert.Equal(6, EngineHost.Output.Count(l => l == "No ad shown this round"));
+        Game.Run(Game.FirstPlay);
+        PlayAgain(1, "click RetryButton");
+        PlayAgain(3, "click RetryButton");
+        Assert.Equal(1, shown());
+        Assert.Equal(2, EngineHost.Output.Count(l => l == "No ad shown this round"));
 
-        Player.Play(() => ConsoleHost.Find("SummaryPanel").activeSelf, catching: false);
-        Game.Run("click MenuButton\nclick PlayButton");
+        PlayAgain(4, "click MenuButton\nclick PlayButton");
         Assert.Equal("Ad: banner hidden", EngineHost.Output.Last(l => l.StartsWith("Ad: banner")));
         Assert.Single(EngineHost.Output, l => l.StartsWith("Ad: banner ("));
 
         IAPManager.MarkPaidForTest("Remove Ads");
-        state.NumberOfPlayThroughs = 6;
-        Game.Run("click ShopButton\nclick RemoveAdsButton\nclick PlayButton");
-        Assert.Equal(2, shown());
+        PlayAgain(6, "click MenuButton\nclick ShopButton\nclick RemoveAdsButton\nclick ShopCloseButton\nclick PlayButton");
+        Assert.Contains("Ads were removed.", EngineHost.Output);
+        Assert.Equal(1, shown());
     }
 
     /// <summary>The config comes through the standard HTTP proxy setting: a local proxy answers ads.json with the given reply.</summary>

@@ -27,6 +27,7 @@ namespace UnityEngine
         static int building;
         static bool inEndOfFrame;
         static bool inBackground;
+        public static bool InBackground => inBackground;
         internal static int pendingScene = -1;
         internal static readonly List<AsyncOperation> sceneOperations = new List<AsyncOperation>();
         internal static readonly HashSet<string> keysDown = new HashSet<string>();
