@@ -41,12 +41,14 @@ public class AdvertisementManager : MonoBehaviour {
 	void OnEnable()
     {
         AdManager.RewardedAdCompleted += AdManager_RewardedAdCompleted;
+        AdManager.RewardedAdSkipped += AdManager_RewardedAdSkipped;
         AdManager.InterstitialAdCompleted += AdManager_InterstitialAdCompleted;
     }
 
     void OnDisable()
     {
         AdManager.RewardedAdCompleted -= AdManager_RewardedAdCompleted;
+        AdManager.RewardedAdSkipped -= AdManager_RewardedAdSkipped;
         AdManager.InterstitialAdCompleted -= AdManager_InterstitialAdCompleted;
     }
 
@@ -62,6 +64,11 @@ public class AdvertisementManager : MonoBehaviour {
     {
         // This handler always reports Finished, which grants the continue or the currency reward.
         HandleShowResult(UnityEngine.Advertisements.ShowResult.Finished);
+    }
+
+    void AdManager_RewardedAdSkipped(RewardedAdNetwork arg1, AdLocation arg2)
+    {
+        HandleShowResult(UnityEngine.Advertisements.ShowResult.Skipped);
     }
 
 	IEnumerator Start() {
@@ -109,7 +116,7 @@ public class AdvertisementManager : MonoBehaviour {
 			return;
 		}
 		
-		int rndIndex = UnityEngine.Random.Range(0, adConfig.bannerAds.Length - 1);
+		int rndIndex = UnityEngine.Random.Range(0, adConfig.bannerAds.Length);
 		int adId = adConfig.bannerAds[rndIndex];
 		BannerAdNetwork chosenBannerAdNetwork = (BannerAdNetwork)Enum.ToObject(typeof(BannerAdNetwork), adId);
 
@@ -289,7 +296,7 @@ public class AdvertisementManager : MonoBehaviour {
 				this.gameObject.GetComponent<GameManager>().playerData.updateCurrency(getCurrencyToRewardFromAd());
 				// Saved immediately so the reward persists even if the session ends next.
 				this.gameObject.GetComponent<GameManager>().playerData.SavePlayerState();
-				if (GameObject.Find("MainMenuPanel").activeInHierarchy)
+				if (GameObject.Find("MainMenuPanel") != null)
 					this.gameObject.GetComponent<UIManager>().updateTotalCurrency();
 			}
 			break;

@@ -13,6 +13,7 @@ public class AudioManager : MonoBehaviour{
 	public AudioSource m_MainThemeSource, m_MelodyThemeSource;
 
 	private bool isMuted = false;
+	private bool isMutedByPause = false;
 	private float fadeTime = 5f;
 
     void Start()
@@ -41,13 +42,14 @@ public class AudioManager : MonoBehaviour{
 
 	void Update()
     {
-		// Pausing (timeScale 0) mutes. On resume, audio is unmuted only if the player's saved
-		// setting is not muted.
+		// Pausing (timeScale 0) mutes. On resume, audio that the pause muted is unmuted only if the
+		// player's saved setting is not muted; a mute for an ad is left to the ad's result.
 		if (Time.timeScale == 0.0f && !isMuted) {
 			MuteAudio();
+			isMutedByPause = true;
 		}
 
-		if (Time.timeScale != 0.0f && isMuted && !GameObject.Find("Command").GetComponent<PlayerData>().playerState.isMuted) {
+		if (Time.timeScale != 0.0f && isMutedByPause && isMuted && !GameObject.Find("Command").GetComponent<PlayerData>().playerState.isMuted) {
 			UnmuteAudio();
 		}
 
@@ -95,5 +97,6 @@ public class AudioManager : MonoBehaviour{
     public void UnmuteAudio() {
         m_MasterMixer.SetFloat("masterVolume", 0.0f);
 		isMuted = false;
+		isMutedByPause = false;
     }
 }

@@ -59,6 +59,7 @@ public class CubeManager : MonoBehaviour {
             {
                 Layer[index] = Layer[index + 1];
             }
+            Layer[8] = null;
             currentLayerIdx -= 1;
         }
     }

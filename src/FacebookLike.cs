@@ -11,11 +11,11 @@ public class FacebookLike : MonoBehaviour {
 
 	public void OpenFacebookPage()
 	{
-		// Opens the app link, then also the web address if at most one second of level time passed
-		// between the checks.
-		float time = Time.timeSinceLevelLoad;
+		// Opens the app link, then also the web address if at most one second of real time passed
+		// between the checks (an app that opens holds the game past that).
+		float time = Time.realtimeSinceStartup;
 		Application.OpenURL(facebookApp);
-		if (Time.timeSinceLevelLoad - time <= 1f)
+		if (Time.realtimeSinceStartup - time <= 1f)
 			Application.OpenURL(facebookAddress);
 		
 	}

@@ -84,10 +84,11 @@ public class GameManagerOld : MonoBehaviour
 
     /// <summary>
     /// Swaps the chosen pillar into the center and puts the old center into its slot, so the old
-    /// one is destroyed on the next rebuild.
+    /// one is destroyed on the next rebuild. Until that rebuild no further jump is taken.
     /// </summary>
     public void MoveCharacter(GameObject Pillar, int PillarPosition)
     {
+        if (ResetPillars) return;
         ResetPillars = true;
         GameObject SelectedPillar = CenterPillar;
         // Reset on every jump; the fall then accelerates from 3 for 1.3 seconds.

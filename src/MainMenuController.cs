@@ -81,9 +81,8 @@ public class MainMenuController : MonoBehaviour
             flyup = true;
         }
 
-        // GameObject.Find returns only active objects, so if the panel is missing or inactive this
-        // throws instead of skipping.
-        if (GameObject.Find("MainMenuPanel").activeInHierarchy) { 
+        // GameObject.Find returns only active objects, so a missing or inactive panel is skipped.
+        if (GameObject.Find("MainMenuPanel") != null) { 
             GetComponent<UIManager>().updateTotalCurrency(delayRollup);
         }
         GetComponent<AdvertisementManager>().updateEarningsText();
@@ -112,6 +111,7 @@ public class MainMenuController : MonoBehaviour
         skinManager.applySkinToCube(MainMenuCube, playerData.playerState.SkinSelected);
         skinManager.CreateGradient(playerData.playerState.SkinSelected);
 
+        LeanTween.cancel(MainMenuCube);
         if (flyup)
         {
             MainMenuCube.transform.position = mainMenuCubeStart;
@@ -120,8 +120,7 @@ public class MainMenuController : MonoBehaviour
             LeanTween.moveY(MainMenuCube, mainMenuCubeEndY, 3.3f).setEase(LeanTweenType.easeOutExpo).setDelay(1f).setOnComplete(()=> {
                 MainMenuCube.transform.position = new Vector3(MainMenuCube.transform.position.x, mainMenuCubeEndY, MainMenuCube.transform.position.z);
             });
-            // Each call starts another endless rotation tween, and nothing shown cancels the
-            // earlier ones.
+            // The earlier move and rotation tweens were cancelled above, so only this one spins.
             LeanTween.rotateAround(MainMenuCube, Vector3.up, 360f, 18f).setLoopClamp().setDelay(1.5f);
 
         }

@@ -346,12 +346,12 @@ public class PlayerData : MonoBehaviour {
             }
         } else if (daysSinceLastRoundPlayed >= 2) {
             playerState.currentDailySessionCount = 1;
-            playerState.consecutiveDaysOfPlay = 0;
+            playerState.consecutiveDaysOfPlay = 1;
         }
 
         if (timeElapsed.TotalMinutes >= SESSION_DURATION_MINS) {
-            // An hour or more since the last round starts a new session.
-            playerState.roundsInCurrentSession = 0;
+            // An hour or more since the last round starts a new session, with this round its first.
+            playerState.roundsInCurrentSession = 1;
             // The daily session count grows only for a new session on the same calendar day.
             if (daysSinceLastRoundPlayed == 0) {
                 // Increment if we're within the same day.
@@ -380,9 +380,13 @@ public class PlayerData : MonoBehaviour {
         SkinManager skinManager = GetComponent<SkinManager>();
         List<SkinDefinition.SkinData> skinDefinitions = skinManager.getAllSkinDefinitions();
         int secretsRuledOut = 0;
+        int secretsRuledOutBefore = 0;
         for (int i = 0; i < skinDefinitions.Count; i++) {
             bool isSkinAlreadyUnlocked = playerState.AchievementsUnlocked[i];
             if (isSkinAlreadyUnlocked) {
+                if (skinDefinitions[i].isMystery) {
+                    secretsRuledOutBefore++;
+                }
                 continue;
             }
 
@@ -402,10 +406,11 @@ public class PlayerData : MonoBehaviour {
             }
         }
 
-        // Fires only when exactly five mystery skins unlock within a single pass.
-        if (secretsRuledOut == 5) {
+        // Fires when this pass brings the mystery skins unlocked so far, in any pass or session,
+        // to five.
+        if (secretsRuledOut > 0) {
             int[] mysteryHits = { 5 };
-            reportAchievement(mysteryHits, "Elev8.SecretUnlock.", 5);
+            reportAchievement(mysteryHits, "Elev8.SecretUnlock.", secretsRuledOutBefore + 1, secretsRuledOutBefore + secretsRuledOut);
         }
 
         if (newSkinCount > 0) {

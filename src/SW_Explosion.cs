@@ -16,11 +16,12 @@ public class SW_Explosion : MonoBehaviour
     {
         if (BlowUp)
         {
-            // Fires once: every collider within the radius gets a Rigidbody and an explosion push
-            // with upward modifier 3. This object is then destroyed.
+            // Fires once: every collider within the radius gets a Rigidbody if it has none, and an
+            // explosion push with upward modifier 3. This object is then destroyed.
             Collider[] affectedObjs = Physics.OverlapSphere(transform.position, ExplosionRaduis);
             for (int i = 0; i < affectedObjs.Length; i++)
             {
+                if (affectedObjs[i].gameObject.GetComponent<Rigidbody>() == null)
                 affectedObjs[i].gameObject.AddComponent<Rigidbody>();
                 affectedObjs[i].gameObject.GetComponent<Rigidbody>().AddExplosionForce(ExplosionPower, transform.position, ExplosionRaduis, 3f);
             }

@@ -127,7 +127,10 @@ public class ScrollRectControl : MonoBehaviour
             updateCubeState(i);
         }
 
-        updateTextDisplay(m_MinObjectNum);
+        if (SelectCubeButton != null) // only if we're not in the shop
+        {
+            updateTextDisplay(m_MinObjectNum);
+        }
     }
 
     private void updateCubeState(int skinIdx)
@@ -355,9 +358,10 @@ public class ScrollRectControl : MonoBehaviour
             }
             else
             {
+                int selectedCube = m_MinObjectNum;
                 LeanTween.scale(m_CubePlaceholders[m_MinObjectNum], SELECTED_SCALE, 0.03f).setDelay(0.1f).setOnComplete(delegate ()
                 {
-                    LeanTween.rotateAround(m_Cubes[m_MinObjectNum], Vector3.up, 360f, 18f).setLoopClamp().setDelay(0);
+                    LeanTween.rotateAround(m_Cubes[selectedCube], Vector3.up, 360f, 18f).setLoopClamp().setDelay(0);
                 });
                 gameManager.AudioGameObject.GetComponent<AudioManager>().OnClick();
             }

@@ -35,20 +35,20 @@ public class ProgressTests
         Round(DateTime.Now, 12);
         Assert.Equal((5, 5, 12, 1), (s.roundsInCurrentSession, s.maxRoundsInASingleSession, s.currencyEarnedInARound, s.NumberOfPlayThroughs));
         Round(DateTime.Now.AddDays(-1));
-        Assert.Equal((0, 3, 3, 1), (s.roundsInCurrentSession, s.consecutiveDaysOfPlay, s.maxConsecutiveDaysOfPlay, s.currentDailySessionCount));
+        Assert.Equal((1, 3, 3, 1), (s.roundsInCurrentSession, s.consecutiveDaysOfPlay, s.maxConsecutiveDaysOfPlay, s.currentDailySessionCount));
         Assert.Equal(new[] { "ACHIEVEMENT_ID_MINI_NEST", "ACHIEVEMENT_ID_SMALL_NEST", "ACHIEVEMENT_ID_NOVICE", "ACHIEVEMENT_ID_TRIPLE_PLAY" },
             Social.Active.Progress.Select(p => p.id));
 
-        // After a gap the streak breaks and today's sessions count from one.
+        // After a gap the streak starts again from today and today's sessions count from one.
         s.currentDailySessionCount = 3;
         Round(DateTime.Now.AddDays(-2));
-        Assert.Equal((0, 3, 1), (s.consecutiveDaysOfPlay, s.maxConsecutiveDaysOfPlay, s.currentDailySessionCount));
+        Assert.Equal((1, 3, 1), (s.consecutiveDaysOfPlay, s.maxConsecutiveDaysOfPlay, s.currentDailySessionCount));
 
         // An hour later is a new session: a second one today (unless that hour began yesterday).
         DateTime hourAgo = DateTime.Now.AddMinutes(-61);
         Round(hourAgo);
         Assert.Equal(hourAgo.Date == DateTime.Now.Date ? 2 : 1, s.currentDailySessionCount);
-        Assert.Equal((0, 3, 4), (s.roundsInCurrentSession, s.maxDailySessionCount, s.roundsPlayedBySkin[0]));
+        Assert.Equal((1, 3, 4), (s.roundsInCurrentSession, s.maxDailySessionCount, s.roundsPlayedBySkin[0]));
     }
 
     [Fact]
@@ -119,6 +119,9 @@ public class ProgressTests
         Assert.Contains("  Currency: 120", EngineHost.Output);
         Assert.Contains("Sound: Rollup", EngineHost.Output);
         Assert.False(Game.Get<MainMenuController>().PiggybankFlyUp.activeSelf);
+        float y = cube.transform.eulerAngles.y;
+        Game.Run("wait 0.5"); // after three menu refreshes the cube still turns once in 18 seconds
+        Assert.Equal(10f, Mathf.DeltaAngle(y, cube.transform.eulerAngles.y), 1);
         Assert.Empty(EngineHost.Exceptions);
     }
 }

@@ -31,6 +31,9 @@ public class PrototypeTests
         y = old.transform.position.y;
         EngineHost.RunSeconds(1);
         Assert.True(old.transform.position.y < y - 3f, "the old centre sinks with the ring");
+        EngineHost.PressKey("d"); // the sinking ring's next pillar, now diagonal to the player
+        EngineHost.Frame();
+        Assert.Same(target, game.CenterPillar);
 
         EngineHost.RunSeconds(0.5f);
         Assert.True(old == null, "the rebuild removes the old ring");

@@ -127,6 +127,19 @@ public class RoundTests
     }
 
     [Fact]
+    public void ASkippedContinueAdEndsTheRoundAndGivesTheSoundBack()
+    {
+        GameManager gm = StartPastTheGuides();
+        Player.Play(() => !gm.GameRunning, 30, catching: false);
+        EasyMobile.AdManager.SkipNextRewardedAdForTest();
+        Game.Run("click ContinueButton\nwait 4");
+        Assert.True(Open("SummaryPanel"));
+        gm.AudioGameObject.GetComponent<AudioManager>().m_MasterMixer.GetFloat("masterVolume", out float volume);
+        Assert.Equal((0f, false), (volume, gm.GameRunning));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
     public void TheGuidesOptionSavedOnShowsTheGuidesAtTheirSlowerPaceAndAMissEndsTheRoundWithoutAContinue()
     {
         GameManager gm = StartPastTheGuides(guidesOption: true);

@@ -1,4 +1,4 @@
-// Stand-in for Easy Mobile's advertising (AdManager and its network, position, size and location types): every network has an ad ready, and showing one prints it and completes it at once.
+// Stand-in for Easy Mobile's advertising (AdManager and its network, position, size and location types): every network has an ad ready, and showing one prints it and completes it at once (a test may have the player skip the next rewarded ad).
 using System;
 using UnityEngine;
 
@@ -27,14 +27,15 @@ namespace EasyMobile
     /// <summary>Ads without an ad service: None is no network and never has an ad; every other network always has one.</summary>
     public static class AdManager
     {
-        static bool adRemoved;
+        static bool adRemoved, skipNextRewardedAd;
 
         public static event Action<InterstitialAdNetwork, AdLocation> InterstitialAdCompleted;
         public static event Action<RewardedAdNetwork, AdLocation> RewardedAdCompleted;
+        public static event Action<RewardedAdNetwork, AdLocation> RewardedAdSkipped;
 
         static AdManager()
         {
-            EngineHost.OnReset += () => { adRemoved = false; InterstitialAdCompleted = null; RewardedAdCompleted = null; };
+            EngineHost.OnReset += () => { adRemoved = skipNextRewardedAd = false; InterstitialAdCompleted = null; RewardedAdCompleted = null; RewardedAdSkipped = null; };
         }
 
         static AdSettings.DefaultAdNetworks Defaults => EM_Settings.Advertising.AndroidDefaultAdNetworks;
@@ -61,8 +62,12 @@ namespace EasyMobile
         {
             if (network == RewardedAdNetwork.None) { Debug.Log("Ad: rewarded not shown, no network"); return; }
             Debug.Log("Ad: rewarded (" + network + ") shown");
+            if (skipNextRewardedAd) { skipNextRewardedAd = false; Debug.Log("Ad: rewarded skipped"); RewardedAdSkipped?.Invoke(network, location); return; }
             RewardedAdCompleted?.Invoke(network, location);
         }
+
+        /// <summary>Test hook: the player skips the next rewarded ad before its end.</summary>
+        public static void SkipNextRewardedAdForTest() => skipNextRewardedAd = true;
 
         public static void ShowBannerAd(BannerAdNetwork network, BannerAdPosition position, BannerAdSize size)
         {

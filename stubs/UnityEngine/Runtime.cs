@@ -9,17 +9,20 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static double now, sinceLevelLoad;
+        static double now, sinceLevelLoad, real;
         public static float timeScale = 1f;
         public static float deltaTime { get; private set; }
         public static float time => (float)now;
         public static double timeAsDouble => now;
         public static float timeSinceLevelLoad => (float)sinceLevelLoad;
+        /// <summary>The host's clock, unscaled: it moves only as frames run.</summary>
+        public static float realtimeSinceStartup => (float)real;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
             frameCount++;
+            real += dt;
             deltaTime = dt * timeScale;
             now += deltaTime;
             sinceLevelLoad += deltaTime;
@@ -27,7 +30,7 @@ namespace UnityEngine
         internal static void LevelLoaded() => sinceLevelLoad = 0;
         internal static void Reset()
         {
-            now = sinceLevelLoad = 0;
+            now = sinceLevelLoad = real = 0;
             frameCount = 0;
             timeScale = 1f;
             deltaTime = 0f;
