@@ -19,7 +19,7 @@ public class CubePlaceholder : MonoBehaviour
 	{
 	}
 
-	public void hideHideNew(bool visible)
+	public void hideShowNew(bool visible)
 	{
 		NewCube.SetActive(visible);
 	}

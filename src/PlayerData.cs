@@ -187,14 +187,14 @@ public class PlayerData : MonoBehaviour {
         }
 
         int skinCount = GetComponent<SkinManager>().getAllSkinDefinitions().Count;
-        int unlockedCount = 0;
+        int purchasedCount = 0;
 
         for (int i = 0; i < skinCount; i++) {
             if (isSkinPurchased(i)) {
-                unlockedCount++;
+                purchasedCount++;
             }
         }
-        cachedPurchasedSkins = unlockedCount;
+        cachedPurchasedSkins = purchasedCount;
         return cachedPurchasedSkins;
     }
 
@@ -298,7 +298,7 @@ public class PlayerData : MonoBehaviour {
                 string achievementId = null;
                 achievementId = androidAchievementMapping[prefix + i];
                 if (achievementId != null) {
-                    Social.ReportProgress(achievementId, 100.0, (bool success1) => {
+                    Social.ReportProgress(achievementId, 100.0, (bool success) => {
 
                     });
                 }
@@ -330,9 +330,9 @@ public class PlayerData : MonoBehaviour {
 
         TimeSpan timeElapsed = now.Subtract(lastPlayedDateTime);
         // getting the end of the day, 23:59:59.
-        DateTime tomorrowNow = now.Date.AddDays(1).AddSeconds(-1);
-        DateTime tomorrowLastPlayed = lastPlayedDateTime.Date.AddDays(1).AddSeconds(-1);
-        TimeSpan timeElapsedSinceStartOfDayForLastTimePlayed = tomorrowNow.Subtract(tomorrowLastPlayed);
+        DateTime endOfToday = now.Date.AddDays(1).AddSeconds(-1);
+        DateTime endOfLastPlayedDay = lastPlayedDateTime.Date.AddDays(1).AddSeconds(-1);
+        TimeSpan timeElapsedSinceStartOfDayForLastTimePlayed = endOfToday.Subtract(endOfLastPlayedDay);
         int daysSinceLastRoundPlayed = timeElapsedSinceStartOfDayForLastTimePlayed.Days;
         // A later calendar day restarts the daily session count; exactly one day later extends the
         // streak, two or more break it.
@@ -340,8 +340,8 @@ public class PlayerData : MonoBehaviour {
             playerState.currentDailySessionCount = 1;
             playerState.consecutiveDaysOfPlay++;
             if (playerState.consecutiveDaysOfPlay > playerState.maxConsecutiveDaysOfPlay) {
-                int[] consecutiveDaysOfPlay = { 3, 6, 9, 12, 15 };
-                reportAchievement(consecutiveDaysOfPlay, "Elev8.ConsecutiveDays.", playerState.consecutiveDaysOfPlay);
+                int[] consecutiveDaysOfPlayHits = { 3, 6, 9, 12, 15 };
+                reportAchievement(consecutiveDaysOfPlayHits, "Elev8.ConsecutiveDays.", playerState.consecutiveDaysOfPlay);
                 playerState.maxConsecutiveDaysOfPlay = playerState.consecutiveDaysOfPlay;
             }
         } else if (daysSinceLastRoundPlayed >= 2) {
@@ -443,33 +443,33 @@ public class PlayerData : MonoBehaviour {
             return 0;
         }
 
-        List<DateTime> noLongerInCooldownSkins = new List<DateTime>();
+        List<DateTime> timesStillInCooldown = new List<DateTime>();
         foreach (string timeWatchedString in playerState.adQueueTimeWatched) {
             DateTime timeWatched = Convert.ToDateTime(timeWatchedString);
             TimeSpan currentCooldownTime = DateTime.Now.Subtract(timeWatched);
             if (currentCooldownTime.TotalSeconds >= AD_WATCH_FREQUENCY) {
                 continue;
             }
-            noLongerInCooldownSkins.Add(timeWatched);
+            timesStillInCooldown.Add(timeWatched);
         }
 
-        noLongerInCooldownSkins.Sort(delegate (DateTime a, DateTime b) {
+        timesStillInCooldown.Sort(delegate (DateTime a, DateTime b) {
             return a.CompareTo(b);
         });
 
-        if (playerState.adQueueTimeWatched.Count != noLongerInCooldownSkins.Count) {
-            playerState.adQueueTimeWatched = noLongerInCooldownSkins.ConvertAll<string>(delegate (DateTime dateTime) {
+        if (playerState.adQueueTimeWatched.Count != timesStillInCooldown.Count) {
+            playerState.adQueueTimeWatched = timesStillInCooldown.ConvertAll<string>(delegate (DateTime dateTime) {
                 return dateTime.ToString();
             });
             SavePlayerState();
         }
 
-        if (noLongerInCooldownSkins.Count < MAX_ADS_TO_QUEUE) {
+        if (timesStillInCooldown.Count < MAX_ADS_TO_QUEUE) {
             return 0;
         }
 
         // Index 0 is the oldest after sorting; e.g. watched 420 s ago leaves 600 - 420 = 180.
-        int secondsLeft = (AD_WATCH_FREQUENCY - (int)DateTime.Now.Subtract(noLongerInCooldownSkins[0]).TotalSeconds);
+        int secondsLeft = (AD_WATCH_FREQUENCY - (int)DateTime.Now.Subtract(timesStillInCooldown[0]).TotalSeconds);
         return secondsLeft;
     }
 

@@ -138,7 +138,7 @@ public class ScrollRectControl : MonoBehaviour
         Cube cubeScript = getCubeScript(skinIdx);
         CubePlaceholder cubePlaceholderScript = getCubePlaceholderScript(skinIdx);
 
-        cubePlaceholderScript.hideHideNew(playerData.isNewSkin(skinIdx));
+        cubePlaceholderScript.hideShowNew(playerData.isNewSkin(skinIdx));
 
         SkinDefinition.SkinData skinDef = skinManager.getSkinById(skinIdx);
 
@@ -376,7 +376,7 @@ public class ScrollRectControl : MonoBehaviour
 
             // seen this skin!
             playerData.seenNewSkin(m_MinObjectNum);
-            getCubePlaceholderScript(m_MinObjectNum).hideHideNew(false);
+            getCubePlaceholderScript(m_MinObjectNum).hideShowNew(false);
 
             setLastSelectedCube();
         }

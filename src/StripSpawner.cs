@@ -462,12 +462,12 @@ public class StripSpawner : MonoBehaviour
         return false;
     }
 
-    public void SpawnIndividualStrip(SkinDefinition.SkinData skinData, Strip.STRIP_TYPE stripType, int Percent)
+    public void SpawnIndividualStrip(SkinDefinition.SkinData skinData, Strip.STRIP_TYPE stripType, int Position)
     {
-        this.SpawnIndividualStrip(skinData, stripType, Percent, 0, 0);
+        this.SpawnIndividualStrip(skinData, stripType, Position, 0, 0);
     }
 
-    public void SpawnIndividualStrip(SkinDefinition.SkinData skinData, Strip.STRIP_TYPE stripType, int Percent, float velocityBoost, float acceleration)
+    public void SpawnIndividualStrip(SkinDefinition.SkinData skinData, Strip.STRIP_TYPE stripType, int Position, float velocityBoost, float acceleration)
     {
         GameObject RandomAvailableStrip;
 
@@ -500,43 +500,43 @@ public class StripSpawner : MonoBehaviour
         // is cleared.
         RandomAvailableStrip.GetComponent<Strip>().Charging = true;
         RandomAvailableStrip.GetComponent<Strip>().stripType = stripType;
-        RandomAvailableStrip.GetComponent<Strip>().Position = Percent;
+        RandomAvailableStrip.GetComponent<Strip>().Position = Position;
         RandomAvailableStrip.GetComponent<Strip>().accelerationModifier = acceleration;
         RandomAvailableStrip.GetComponent<Strip>().velocityBoost = velocityBoost;
         // Lane -1 is the centre, and lanes 0-3 sit 8 units out on +z, +x, -z and -x. All strips
         // start at the same height.
         float yPos = -36.75f;
-        if (Percent == -1)
+        if (Position == -1)
         {
             RandomAvailableStrip.transform.position = new Vector3(0f, yPos, 0f);
         }
 
-        if (Percent == 0)
+        if (Position == 0)
         {
             RandomAvailableStrip.transform.position = new Vector3(0f, yPos, 8f);
         }
 
-        if (Percent == 1)
+        if (Position == 1)
         {
             RandomAvailableStrip.transform.position = new Vector3(8f, yPos, 0f);
         }
 
-        if (Percent == 2)
+        if (Position == 2)
         {
             RandomAvailableStrip.transform.position = new Vector3(0f, yPos, -8f);
         }
 
-        if (Percent == 3)
+        if (Position == 3)
         {
             RandomAvailableStrip.transform.position = new Vector3(-8f, yPos, 0f);
         }
 
         // The centre has no spawn plane. A lane's plane is lit to BaseTransparency and then faded
         // by Update.
-        if (Percent > -1)
+        if (Position > -1)
         {
-            SpawnPlanes[Percent].GetComponent<Renderer>().material.color = new Color(1f, 1f, 1f, BaseTransparency);
-            this.m_PlaneParticle[Percent].Play();
+            SpawnPlanes[Position].GetComponent<Renderer>().material.color = new Color(1f, 1f, 1f, BaseTransparency);
+            this.m_PlaneParticle[Position].Play();
         }
 
         this.StripsSpawned.Add(RandomAvailableStrip);
@@ -627,16 +627,16 @@ public class StripSpawner : MonoBehaviour
         }
     }
 
-    public int OverFlow(int Perfect)
+    public int OverFlow(int Position)
     {
         // Adding 1-3 and wrapping at 4 always yields a lane other than the input for inputs 0-3;
         // for example 2 + 3 = 5 wraps to 1.
-        Perfect = Perfect + UnityEngine.Random.Range(1, 4);
-        if (Perfect > 3)
+        Position = Position + UnityEngine.Random.Range(1, 4);
+        if (Position > 3)
         {
-            Perfect = Perfect - 4;
+            Position = Position - 4;
         }
-        return Perfect;
+        return Position;
     }
 
     public void ResetSpawningElements()
