@@ -23,16 +23,16 @@ public class AspectRatioExtended : MonoBehaviour
         // aspect.
         if (Aspect <= 0.5f)
         {
-            clampPanel.GetComponent<AspectRatioFitter>().aspectRatio = (0.5f);
-            refCanvas.GetComponent<CanvasScaler>().matchWidthOrHeight = (0.66f);
-            mainCamera.GetComponent<Camera>().fieldOfView = (25);
+            clampPanel.GetComponent<AspectRatioFitter>().aspectRatio = 0.5f;
+            refCanvas.GetComponent<CanvasScaler>().matchWidthOrHeight = 0.66f;
+            mainCamera.fieldOfView = 25;
         }
 
         else if (Aspect >= 0.5f)
         {
-            clampPanel.GetComponent<AspectRatioFitter>().aspectRatio = (Aspect);
-            refCanvas.GetComponent<CanvasScaler>().matchWidthOrHeight = (1f);
-            mainCamera.GetComponent<Camera>().fieldOfView = (24);
+            clampPanel.GetComponent<AspectRatioFitter>().aspectRatio = Aspect;
+            refCanvas.GetComponent<CanvasScaler>().matchWidthOrHeight = 1f;
+            mainCamera.fieldOfView = 24;
         }
 
     }

@@ -141,8 +141,7 @@ public class GameManager : MonoBehaviour {
 	{
         PositionAt = DirectionToMove;
 
-        Vector3 InitialTrailPosition;
-        InitialTrailPosition = new Vector3();
+        Vector3 InitialTrailPosition = new Vector3();
 
         if (DirectionToMove == 3)
         {
@@ -189,8 +188,7 @@ public class GameManager : MonoBehaviour {
     {
         if(ReturnDirection >= 0)
         {
-            Vector3 ReturnPosition;
-            ReturnPosition = new Vector3();
+            Vector3 ReturnPosition = new Vector3();
 
             if(ReturnDirection == 1)
             {
@@ -230,7 +228,7 @@ public class GameManager : MonoBehaviour {
     public void ExplodeThePlayer()
     {
         // Radius 11 plays the charge sound and waits before exploding. Radius 12 skips both.
-        StartCoroutine(GetComponent<GameManager>().ExplodePlayer(false, 11));
+        StartCoroutine(ExplodePlayer(false, 11));
     }
 
 	public void OpenContinueScreen()
@@ -258,7 +256,7 @@ public class GameManager : MonoBehaviour {
 			//End the Game
 			GameRunning = false;
 			PlayerHasContinued = true;
-			StartCoroutine(GetComponent<GameManager>().ExplodePlayer(false, 12));
+			StartCoroutine(ExplodePlayer(false, 12));
 		}
 	}
 

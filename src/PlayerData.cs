@@ -295,8 +295,7 @@ public class PlayerData : MonoBehaviour {
     private void reportAchievement(int[] achievementHits, string prefix, int lastVal, int newVal) {
         for (int i = lastVal; i <= newVal; i++) {
             if (Array.IndexOf(achievementHits, i) > -1) {
-                string achievementId = null;
-                achievementId = androidAchievementMapping[prefix + i];
+                string achievementId = androidAchievementMapping[prefix + i];
                 if (achievementId != null) {
                     Social.ReportProgress(achievementId, 100.0, (bool success) => {
 

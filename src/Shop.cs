@@ -101,7 +101,7 @@ public class Shop : MonoBehaviour
     /// </summary>
     private void updatePrices()
     {
-        BittyBankCost.GetComponent<TextMeshProUGUI>().text = localizedProducts["Bitty Bank"].localizedPriceString; ;
+        BittyBankCost.GetComponent<TextMeshProUGUI>().text = localizedProducts["Bitty Bank"].localizedPriceString;
         DoubleTheBitsCost.GetComponent<TextMeshProUGUI>().text = localizedProducts["Double the Bits"].localizedPriceString;
         RemoveAdsCost.GetComponent<TextMeshProUGUI>().text = localizedProducts["Remove Ads"].localizedPriceString;
     }
@@ -127,7 +127,7 @@ public class Shop : MonoBehaviour
         }
 
         // For example, 125 seconds gives 02:05. Minutes are not capped at 59.
-        int min = (int)Mathf.Floor(secondsRemaining / 60);
+        int min = secondsRemaining / 60;
         int seconds = secondsRemaining - (min * 60);
 
 

@@ -97,8 +97,8 @@ public class SkinManager : MonoBehaviour {
 		if (stripType == Strip.STRIP_TYPE.PLATFORM) {
 			strip.OriginalColour = skinData.SkinPack [LayerToUse];
 			strip.HueIncrease = skinData.baseColourRange;
-			strip.GetComponent<Strip> ().Range = skinData.colourShimmerRange;
-			strip.GetComponent<Strip> ().Speed = skinData.shimmerSpeed;
+			strip.Range = skinData.colourShimmerRange;
+			strip.Speed = skinData.shimmerSpeed;
 		}
         strip.StartupStrip();
         strip.enabled = true;

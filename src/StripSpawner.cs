@@ -300,7 +300,7 @@ public class StripSpawner : MonoBehaviour
         // Create all the game objects.
         for (int i = 0; i < 16; i++)
         {
-            GameObject cachedStrip = Instantiate(this.SpawnableStripPrefab, transform.position, transform.rotation) as GameObject;
+            GameObject cachedStrip = Instantiate(this.SpawnableStripPrefab, transform.position, transform.rotation);
             cachedStrip.SetActive(false);
             SkinManager skinManager = this.GetComponent<SkinManager>();
             skinManager.applySkinToStrip(cachedStrip.GetComponent<Strip>(), skinData, i % skinData.SkinPack.Length, Strip.STRIP_TYPE.PLATFORM);
@@ -390,7 +390,7 @@ public class StripSpawner : MonoBehaviour
 
     public void SpawnPlayerStrip(SkinDefinition.SkinData skinData)
     {
-        GameObject RandomAvailableStrip = Instantiate(SpawnableStripPrefab, transform.position, transform.rotation) as GameObject;
+        GameObject RandomAvailableStrip = Instantiate(SpawnableStripPrefab, transform.position, transform.rotation);
         if (skinData.randomColourOrder)
         {
             SkinManager skinManager = this.GetComponent<SkinManager>();
@@ -805,7 +805,7 @@ public class StripSpawner : MonoBehaviour
                 this.StripsSpawned[i].transform.position = new Vector3(this.StripsSpawned[i].transform.position.x, stripY, this.StripsSpawned[i].transform.position.z);
             }
 
-            if ((int)StripScript.stripType == 0)
+            if (StripScript.stripType == Strip.STRIP_TYPE.PLATFORM)
             {
                 if (StripScript.ValidStrip)
                 {
@@ -851,7 +851,7 @@ public class StripSpawner : MonoBehaviour
                 // since both round to 0, but not one at 1.6, which rounds to 1.
                 if (Mathf.Round(PlayerStrip.transform.position.y / 3) == Mathf.Round(StripObject.transform.position.y / 3))
                 {
-                    if ((int)StripScript.stripType == 0)
+                    if (StripScript.stripType == Strip.STRIP_TYPE.PLATFORM)
                     {
                         // The caught platform leaves the spawned list so this loop stops moving
                         // it. It then sits one unit under the player as a new layer.
